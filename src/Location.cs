@@ -1,0 +1,8 @@
+/// <summary>
+/// A plain grid coordinate.
+/// </summary>
+public class Location
+{
+    public int x;
+    public int y;
+}
