@@ -42,7 +42,7 @@ public class AI : MonoBehaviour
 				bool isWall = true;
 				// Regular tiles are always walkable, and lava only for flying units, because &&
 				// binds tighter than ||.
-				if (gc.grid[x, y].type == Tile.Type.regular || (gc.grid[x, y].type == Tile.Type.lava) && unit.isFlying)
+				if (gc.grid[x, y].type == Tile.Type.floor || (gc.grid[x, y].type == Tile.Type.lava) && unit.isFlying)
 				{
                     // The player's own tile stays open so the search can end on it. Tiles held by
                     // any other unit count as walls.
@@ -119,7 +119,7 @@ public class AI : MonoBehaviour
         List<Tile> neighbours = new List<Tile>();
 
         if (unit.x + 1 < gc.gridWidth) {
-            if (gc.grid[unit.x + 1, unit.y].type == Tile.Type.regular || (gc.grid[unit.x + 1, unit.y].type == Tile.Type.lava) && unit.isFlying) {
+            if (gc.grid[unit.x + 1, unit.y].type == Tile.Type.floor || (gc.grid[unit.x + 1, unit.y].type == Tile.Type.lava) && unit.isFlying) {
                 if (gc.grid[unit.x + 1, unit.y].unit == null) {
                     neighbours.Add(gc.grid[unit.x + 1, unit.y]);
                 }
@@ -127,7 +127,7 @@ public class AI : MonoBehaviour
         }
 
         if (unit.x - 1 >= 0) {
-            if (gc.grid[unit.x - 1, unit.y].type == Tile.Type.regular || (gc.grid[unit.x - 1, unit.y].type == Tile.Type.lava) && unit.isFlying) {
+            if (gc.grid[unit.x - 1, unit.y].type == Tile.Type.floor || (gc.grid[unit.x - 1, unit.y].type == Tile.Type.lava) && unit.isFlying) {
                 if (gc.grid[unit.x - 1, unit.y].unit == null) {
                     neighbours.Add(gc.grid[unit.x - 1, unit.y]);
                 }
@@ -135,7 +135,7 @@ public class AI : MonoBehaviour
         }
 
         if (unit.y - 1 >= 0) {
-            if (gc.grid[unit.x, unit.y - 1].type == Tile.Type.regular || (gc.grid[unit.x, unit.y - 1].type == Tile.Type.lava) && unit.isFlying) {
+            if (gc.grid[unit.x, unit.y - 1].type == Tile.Type.floor || (gc.grid[unit.x, unit.y - 1].type == Tile.Type.lava) && unit.isFlying) {
                 if (gc.grid[unit.x, unit.y - 1].unit == null) {
                     neighbours.Add(gc.grid[unit.x, unit.y - 1]);
                 }
@@ -143,7 +143,7 @@ public class AI : MonoBehaviour
         }
 
         if (unit.y + 1 < gc.gridHeight) {
-            if (gc.grid[unit.x, unit.y + 1].type == Tile.Type.regular || (gc.grid[unit.x, unit.y + 1].type == Tile.Type.lava) && unit.isFlying) {
+            if (gc.grid[unit.x, unit.y + 1].type == Tile.Type.floor || (gc.grid[unit.x, unit.y + 1].type == Tile.Type.lava) && unit.isFlying) {
                 if (gc.grid[unit.x, unit.y + 1].unit == null) {
                     neighbours.Add(gc.grid[unit.x, unit.y + 1]);
                 }
@@ -174,7 +174,7 @@ public class AI : MonoBehaviour
 		List<Tile> neighbours = new List<Tile>();
 
 		if (unit.x + 1 < gc.gridWidth) {
-			if (gc.grid[unit.x + 1, unit.y].type == Tile.Type.regular || (gc.grid[unit.x + 1, unit.y].type == Tile.Type.lava) && unit.isFlying) {
+			if (gc.grid[unit.x + 1, unit.y].type == Tile.Type.floor || (gc.grid[unit.x + 1, unit.y].type == Tile.Type.lava) && unit.isFlying) {
 				if (gc.grid[unit.x + 1, unit.y].unit == null) {
 					neighbours.Add(gc.grid[unit.x + 1, unit.y]);
 				}
@@ -182,7 +182,7 @@ public class AI : MonoBehaviour
 		}
 
 		if (unit.x - 1 >= 0) {
-			if (gc.grid[unit.x - 1, unit.y].type == Tile.Type.regular || (gc.grid[unit.x - 1, unit.y].type == Tile.Type.lava) && unit.isFlying) {
+			if (gc.grid[unit.x - 1, unit.y].type == Tile.Type.floor || (gc.grid[unit.x - 1, unit.y].type == Tile.Type.lava) && unit.isFlying) {
 				if (gc.grid[unit.x - 1, unit.y].unit == null) {
 					neighbours.Add(gc.grid[unit.x - 1, unit.y]);
 				}
@@ -190,7 +190,7 @@ public class AI : MonoBehaviour
 		}
 
 		if (unit.y - 1 >= 0) {
-			if (gc.grid[unit.x, unit.y - 1].type == Tile.Type.regular || (gc.grid[unit.x, unit.y - 1].type == Tile.Type.lava) && unit.isFlying) {
+			if (gc.grid[unit.x, unit.y - 1].type == Tile.Type.floor || (gc.grid[unit.x, unit.y - 1].type == Tile.Type.lava) && unit.isFlying) {
 				if (gc.grid[unit.x, unit.y - 1].unit == null) {
 					neighbours.Add(gc.grid[unit.x, unit.y - 1]);
 				}
@@ -198,7 +198,7 @@ public class AI : MonoBehaviour
 		}
 
 		if (unit.y + 1 < gc.gridHeight) {
-			if (gc.grid[unit.x, unit.y + 1].type == Tile.Type.regular || (gc.grid[unit.x, unit.y + 1].type == Tile.Type.lava) && unit.isFlying) {
+			if (gc.grid[unit.x, unit.y + 1].type == Tile.Type.floor || (gc.grid[unit.x, unit.y + 1].type == Tile.Type.lava) && unit.isFlying) {
 				if (gc.grid[unit.x, unit.y + 1].unit == null) {
 					neighbours.Add(gc.grid[unit.x, unit.y + 1]);
 				}
@@ -244,7 +244,7 @@ public class AI : MonoBehaviour
 		List<Tile> neighbours = new List<Tile>();
 
 		if (unit.x + 1 < gc.gridWidth) {
-			if (gc.grid[unit.x + 1, unit.y].type == Tile.Type.regular || (gc.grid[unit.x + 1, unit.y].type == Tile.Type.lava) && unit.isFlying) {
+			if (gc.grid[unit.x + 1, unit.y].type == Tile.Type.floor || (gc.grid[unit.x + 1, unit.y].type == Tile.Type.lava) && unit.isFlying) {
 				if (gc.grid[unit.x + 1, unit.y].unit == null) {
 					neighbours.Add(gc.grid[unit.x + 1, unit.y]);
 				}
@@ -252,7 +252,7 @@ public class AI : MonoBehaviour
 		} 
 
 		if (unit.x - 1 >= 0) {
-			if (gc.grid[unit.x - 1, unit.y].type == Tile.Type.regular || (gc.grid[unit.x - 1, unit.y].type == Tile.Type.lava) && unit.isFlying) {
+			if (gc.grid[unit.x - 1, unit.y].type == Tile.Type.floor || (gc.grid[unit.x - 1, unit.y].type == Tile.Type.lava) && unit.isFlying) {
 				if (gc.grid[unit.x - 1, unit.y].unit == null) {
 					neighbours.Add(gc.grid[unit.x - 1, unit.y]);
 				}
@@ -260,7 +260,7 @@ public class AI : MonoBehaviour
 		} 
 
 		if (unit.y - 1 >= 0) {
-			if (gc.grid[unit.x, unit.y - 1].type == Tile.Type.regular || (gc.grid[unit.x, unit.y - 1].type == Tile.Type.lava) && unit.isFlying) {
+			if (gc.grid[unit.x, unit.y - 1].type == Tile.Type.floor || (gc.grid[unit.x, unit.y - 1].type == Tile.Type.lava) && unit.isFlying) {
 				if (gc.grid[unit.x, unit.y - 1].unit == null) {
 					neighbours.Add(gc.grid[unit.x, unit.y - 1]);
 				}
@@ -268,7 +268,7 @@ public class AI : MonoBehaviour
 		} 
 
 		if (unit.y + 1 < gc.gridHeight) {
-			if (gc.grid[unit.x, unit.y + 1].type == Tile.Type.regular || (gc.grid[unit.x, unit.y + 1].type == Tile.Type.lava) && unit.isFlying) {
+			if (gc.grid[unit.x, unit.y + 1].type == Tile.Type.floor || (gc.grid[unit.x, unit.y + 1].type == Tile.Type.lava) && unit.isFlying) {
 				if (gc.grid[unit.x, unit.y + 1].unit == null) {
 					neighbours.Add(gc.grid[unit.x, unit.y + 1]);
 				}

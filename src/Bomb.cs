@@ -60,7 +60,7 @@ public class Bomb : MonoBehaviour
         // no unit there and does not set this bomb off again.
         gc.grid[unit.x, unit.y].unit = null;
         // The blast cracks its own tile only when it is a normal tile and not the level exit.
-        if (gc.grid[unit.x, unit.y].type == Tile.Type.normal && gc.grid[unit.x,unit.y] != gc.levelController.exit)
+        if (gc.grid[unit.x, unit.y].type == Tile.Type.floor && gc.grid[unit.x,unit.y] != gc.levelController.exit)
         {
             gc.grid[unit.x, unit.y].Crack();
         }

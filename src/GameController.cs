@@ -7,7 +7,6 @@ using GAF.Core;
 using PathologicalGames;
 using DG.Tweening;
 using Holoville.HOTween;
-using Tacticsoft;
 using SharpNeatLib.Maths;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;

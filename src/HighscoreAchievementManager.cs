@@ -1,8 +1,6 @@
 using UnityEngine;
 using System.Collections;
 using CodeStage.AntiCheat.ObscuredTypes;
-using OnePF;
-using SA.Pattern;
 using PathologicalGames;
 using DG.Tweening;
 

@@ -69,7 +69,7 @@ public class HookUnit : MonoBehaviour
 		{
 			if (power > 1) 
 			{
-				if (hookingUnit.unitType == Unit.UnitType.playerUnit) 
+				if (hookingUnit.unitType == Unit.UnitType.player) 
 				{
 					StartCoroutine (GC.player.GetComponent<AnimationController> ().CoChangePlayerAnimation (AnimationController.PlayerAnimation.hookThrow));
 				}
@@ -81,7 +81,7 @@ public class HookUnit : MonoBehaviour
 					yield return new WaitForSeconds (0);
 				}
 
-				if (hookingUnit.unitType == Unit.UnitType.playerUnit) 
+				if (hookingUnit.unitType == Unit.UnitType.player) 
 				{
 					GC.AddChainMeter (false, GC.grid [tx, ty].transform.position);
 				}
@@ -100,7 +100,7 @@ public class HookUnit : MonoBehaviour
 			Unit hookedUnit = GC.grid [tx, ty].unit;
 			if (hookedUnit.canBlock) 
 			{
-				if (hookingUnit.unitType == Unit.UnitType.playerUnit) 
+				if (hookingUnit.unitType == Unit.UnitType.player) 
 				{
 					StartCoroutine (GC.player.GetComponent<AnimationController> ().CoChangePlayerAnimation (AnimationController.PlayerAnimation.hookThrow));
 				}
@@ -109,7 +109,7 @@ public class HookUnit : MonoBehaviour
 				{
 					yield return new WaitForSeconds(0);
 				}
-				if (hookingUnit.unitType == Unit.UnitType.playerUnit) 
+				if (hookingUnit.unitType == Unit.UnitType.player) 
 				{
 					GC.AddChainMeter (false, hookedUnit.transform.position);
 				}
@@ -119,7 +119,7 @@ public class HookUnit : MonoBehaviour
 			} 
 			else 
 			{
-				if (hookingUnit.unitType == Unit.UnitType.playerUnit) 
+				if (hookingUnit.unitType == Unit.UnitType.player) 
 				{
 					StartCoroutine (GC.player.GetComponent<AnimationController> ().CoChangePlayerAnimation (AnimationController.PlayerAnimation.hookThrow));
 				}
@@ -142,7 +142,7 @@ public class HookUnit : MonoBehaviour
 					yield return new WaitForSeconds(0);
 				}
 
-				if (hookingUnit.unitType == Unit.UnitType.playerUnit) 
+				if (hookingUnit.unitType == Unit.UnitType.player) 
 				{
 					GC.AddChainMeter (false, hookedUnit.transform.position);
 				}
@@ -161,11 +161,11 @@ public class HookUnit : MonoBehaviour
 				hookingUnit.isPassable = false;
 				hookingUnit.isBusy = false;
 
-				if (hookingUnit.unitType == Unit.UnitType.playerUnit) 
+				if (hookingUnit.unitType == Unit.UnitType.player) 
 				{
-					if(GC.activeAction != GameController.Action.none)
+					if(GC.activeAction != GameController.ActiveAction.idle)
 					{
-						StartCoroutine (GC.player.animationController.CoChangePlayerAnimation(AnimationController.PlayerAnimation.hook, AnimationController.PlayerAnimation.idle));
+						StartCoroutine (GC.player.animationController.CoChangePlayerAnimation(AnimationController.PlayerAnimation.hook, 99));
 					}
 				}
 
@@ -197,7 +197,7 @@ public class HookUnit : MonoBehaviour
 
 
 		string hookType = "hookEnemy";
-		if (hookingUnit.unitType == Unit.UnitType.playerUnit) 
+		if (hookingUnit.unitType == Unit.UnitType.player) 
 		{
 			hookType = "hook";
 		}

@@ -95,7 +95,7 @@ public class InteractionController : MonoBehaviour {
 		if (GC.canTap && GC.isPause == false) {
 			// Leap is chosen by tap, and none means no action is selected, so drags are ignored
 			// for both.
-			if (GC.activeAction != GameController.ActiveAction.leap && GC.activeAction != GameController.ActiveAction.none) {
+			if (GC.activeAction != GameController.ActiveAction.leap && GC.activeAction != GameController.ActiveAction.idle) {
 				if (gesture.Phase == ContinuousGesturePhase.Started) {
 					// Resets the state of each drag. If stopSelectionAt or lastTileChecked were
 					// kept from the last drag, they would cut short or skip this drag's selection.
@@ -379,7 +379,7 @@ public class InteractionController : MonoBehaviour {
 								// Empty tiles can always be crossed. Lava can be crossed only by
 								// the hook and the shield throw, so a bash or dash stops in front
 								// of it.
-								if (GC.grid[GC.player.x - i, GC.player.y].type == Tile.Type.empty 
+								if (GC.grid[GC.player.x - i, GC.player.y].type == Tile.Type.floor 
 								|| (GC.grid[GC.player.x - i, GC.player.y].type == Tile.Type.lava && (GC.activeAction == GameController.ActiveAction.hook || GC.activeAction == GameController.ActiveAction.throwShield))) {
 									// The hook grabs the first unit on its path, so the selection
 									// ends on that unit's tile.
@@ -458,7 +458,7 @@ public class InteractionController : MonoBehaviour {
 					for (int i = 1; i <= tilesToMove; i++) {
 						if (i < stopSelectionAt) {
 							if (GC.player.x + i < GC.gridWidth) {
-								if (GC.grid[GC.player.x + i, GC.player.y].type == Tile.Type.empty 
+								if (GC.grid[GC.player.x + i, GC.player.y].type == Tile.Type.floor 
 								|| (GC.grid[GC.player.x + i, GC.player.y].type == Tile.Type.lava && (GC.activeAction == GameController.ActiveAction.hook || GC.activeAction == GameController.ActiveAction.throwShield))) {
 									if (GC.grid[GC.player.x + i, GC.player.y].unit != null && GC.activeAction == GameController.ActiveAction.hook) {
 										stopSelectionAt = i + 1;
@@ -533,7 +533,7 @@ public class InteractionController : MonoBehaviour {
 							// Up and Down don't call Turn, unlike Left and Right. The player only
 							// faces left or right.
 							if (GC.player.y - i >= 0) {
-								if (GC.grid[GC.player.x, GC.player.y - i].type == Tile.Type.empty 
+								if (GC.grid[GC.player.x, GC.player.y - i].type == Tile.Type.floor 
 								|| (GC.grid[GC.player.x, GC.player.y - i].type == Tile.Type.lava && (GC.activeAction == GameController.ActiveAction.hook || GC.activeAction == GameController.ActiveAction.throwShield))) {
 									if (GC.grid[GC.player.x, GC.player.y - i].unit != null && GC.activeAction == GameController.ActiveAction.hook) {
 										stopSelectionAt = i + 1;
@@ -601,7 +601,7 @@ public class InteractionController : MonoBehaviour {
 					for (int i = 1; i <= tilesToMove; i++) {
 						if (i < stopSelectionAt) {
 							if (GC.player.y + i < GC.gridHeight) {
-								if (GC.grid[GC.player.x, GC.player.y + i].type == Tile.Type.empty 
+								if (GC.grid[GC.player.x, GC.player.y + i].type == Tile.Type.floor 
 								|| (GC.grid[GC.player.x, GC.player.y + i].type == Tile.Type.lava && (GC.activeAction == GameController.ActiveAction.hook || GC.activeAction == GameController.ActiveAction.throwShield))) {
 									if (GC.grid[GC.player.x, GC.player.y + i].unit != null && GC.activeAction == GameController.ActiveAction.hook) {
 										stopSelectionAt = i + 1;
@@ -688,7 +688,7 @@ public class InteractionController : MonoBehaviour {
 				for (int indexY = 0; indexY < 3; indexY++) {
 					if (player.y +y >= 0 && player.y + y < GC.gridHeight
 					&& player.x + x >= 0 && player.x + x < GC.gridWidth
-					&& GC.grid[player.x + x, player.y + y].type == Tile.Type.empty 
+					&& GC.grid[player.x + x, player.y + y].type == Tile.Type.floor 
 					&& GC.grid[player.x + x, player.y + y].unit == null) {
 						GC.grid[player.x + x, player.y + y].ToggleSelectionSprite(true, false, Tile.SelectionType.empty);
 					}

@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using SA.Android.GMS.Common;
 using CodeStage.AntiCheat.ObscuredTypes;
-using SA.Pattern;
 using DG.Tweening;
 
 public class LoginMenuController : MonoBehaviour {

@@ -97,7 +97,7 @@ public class MovePreviewController : MonoBehaviour {
 
 			while(unit.y + yCheck >= 0 && unit.y + yCheck < GC.gridHeight && unit.x + xCheck >= 0 && unit.x + xCheck < GC.gridWidth && !stop)
 			{
-				if (GC.grid[unit.x + xCheck, unit.y + yCheck].type == Tile.Type.normal){
+				if (GC.grid[unit.x + xCheck, unit.y + yCheck].type == Tile.Type.floor){
 
 					if(GC.grid[unit.x + xCheck, unit.y + yCheck].unit != null)
 						if(isEntirePath) {
@@ -150,27 +150,27 @@ public class MovePreviewController : MonoBehaviour {
 	}
 
 	private void DisplayMeleePreview(Unit unit){
-		if (unit.x + 1 < GC.gridWidth && GC.grid[unit.x + 1, unit.y].type == Tile.Type.normal)
+		if (unit.x + 1 < GC.gridWidth && GC.grid[unit.x + 1, unit.y].type == Tile.Type.floor)
 		{
 			GC.grid[unit.x + 1, unit.y].isAffectedByEnemy = true;
 			tilesHighlighted.Add(GC.grid[unit.x + 1, unit.y]);
 		}
 		
 		
-		if (unit.x - 1 >= 0 && GC.grid[unit.x - 1, unit.y].type == Tile.Type.normal)
+		if (unit.x - 1 >= 0 && GC.grid[unit.x - 1, unit.y].type == Tile.Type.floor)
 		{
 			GC.grid[unit.x - 1, unit.y].isAffectedByEnemy = true;
 			tilesHighlighted.Add(GC.grid[unit.x - 1, unit.y]);
 		}
 		
 		
-		if (unit.y + 1 < GC.gridHeight && GC.grid[unit.x, unit.y + 1].type == Tile.Type.normal)
+		if (unit.y + 1 < GC.gridHeight && GC.grid[unit.x, unit.y + 1].type == Tile.Type.floor)
 		{
 			GC.grid[unit.x, unit.y + 1].isAffectedByEnemy = true;
 			tilesHighlighted.Add(GC.grid[unit.x, unit.y + 1]);
 		}
 
-		if (unit.y - 1 >= 0 && GC.grid[unit.x, unit.y - 1].type == Tile.Type.normal)
+		if (unit.y - 1 >= 0 && GC.grid[unit.x, unit.y - 1].type == Tile.Type.floor)
 		{
 			GC.grid[unit.x, unit.y - 1].isAffectedByEnemy = true;
 			tilesHighlighted.Add(GC.grid[unit.x, unit.y - 1]);

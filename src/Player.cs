@@ -388,7 +388,7 @@ public class Player : MonoBehaviour {
                             (GC.grid[unit.x + xOffset, unit.y + yOffset].sprite.transform.localPosition.x,
                             GC.grid[unit.x + xOffset, unit.y + yOffset].sprite.transform.localPosition.y - mag, 0f), 1.5f).SetEase(Ease.OutElastic);
                     
-                        if (GC.grid[unit.x + xOffset, unit.y + yOffset].type == Tile.Type.normal) {
+                        if (GC.grid[unit.x + xOffset, unit.y + yOffset].type == Tile.Type.floor) {
                             SortingLayerExposed leapParticle = PoolManager.Pools["Pool"].Spawn("leapParticle").GetComponent<SortingLayerExposed>();
                             leapParticle.transform.parent = GC.tileAnchor.transform;
                             leapParticle.transform.localPosition = GC.grid[unit.x + xOffset, unit.y + yOffset].transform.localPosition;

@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections;
-using OnePF;
 using CodeStage.AntiCheat.ObscuredTypes;
 using System;
 using System.Text.RegularExpressions;

@@ -266,7 +266,7 @@ public class RamBehavior : MonoBehaviour
             }
             // Unlike the scan, any non-empty tile ends the count here, including one holding a
             // unit. The player's tile is therefore where the charge stops.
-            if (unit.x + x * power < gc.gridWidth && unit.x + x * power >= 0 && unit.y + y * power < gc.gridHeight && unit.y + y * power >= 0 && (gc.grid[unit.x + x * power, unit.y + y * power].type == Tile.Type.empty || (gc.grid[unit.x + x * power, unit.y + y * power].type == Tile.Type.lava && unit.isFlying)))
+            if (unit.x + x * power < gc.gridWidth && unit.x + x * power >= 0 && unit.y + y * power < gc.gridHeight && unit.y + y * power >= 0 && (gc.grid[unit.x + x * power, unit.y + y * power].type == Tile.Type.floor || (gc.grid[unit.x + x * power, unit.y + y * power].type == Tile.Type.lava && unit.isFlying)))
             {
                 gc.grid[unit.x + x * power, unit.y + y * power].ToggleSelectionSprite(true, true, Tile.SelectionType.push);
                 power++;

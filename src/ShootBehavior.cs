@@ -2,7 +2,6 @@ using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 using System;
-using UnityEngine.UI;
 using DG.Tweening;
 using GAF.Core;
 using PathologicalGames;

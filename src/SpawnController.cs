@@ -23,7 +23,7 @@ public class SpawnController : MonoBehaviour
 		{
 			for(int x = 0; x < GC.gridWidth; x++)
 			{
-				if(GC.grid[x, y].type == Tile.Type.empty)
+				if(GC.grid[x, y].type == Tile.Type.floor)
 				{
 					possibleSpawnTiles.Add(GC.grid[x, y]);
 				}
@@ -111,7 +111,7 @@ public class SpawnController : MonoBehaviour
 		{
 			for(int x = 0; x < GC.gridWidth; x++)
 			{
-				if(GC.grid[x, y].type == Tile.Type.empty && GC.grid[x, y].unit == null)
+				if(GC.grid[x, y].type == Tile.Type.floor && GC.grid[x, y].unit == null)
 				{
 					// The distance is measured in local units between tile and player transforms,
 					// so enemies never start within 250 units of the player, counted from the

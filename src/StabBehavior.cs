@@ -2,10 +2,8 @@ using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 using System;
-using UnityEngine.UI;
 using DG.Tweening;
 using GAF.Core;
-using UnityEngine.EventSystems;
 using PathologicalGames;
 
 public class StabBehavior : MonoBehaviour {

@@ -1,6 +1,5 @@
 using UnityEngine;
 using PathologicalGames;
-using BansheeGz.BGSpline.Curve;
 using GAF.Core;
 using System;
 
