@@ -1,0 +1,27 @@
+// Stand-in for the Android Native plug-in's message box, rate pop-up and share intent; for now it only compiles: nothing is shown.
+using System;
+using UnityEngine;
+
+public enum AndroidDialogResult { YES, NO, RATED, REMIND, DECLINED, CLOSED }
+
+public class AndroidMessage
+{
+	public event Action<AndroidDialogResult> ActionComplete;
+
+	public static AndroidMessage Create(string title, string message) => new AndroidMessage();
+}
+
+public class AndroidRateUsPopUp
+{
+	public event Action<AndroidDialogResult> ActionComplete;
+
+	public static AndroidRateUsPopUp Create(string title, string message, string url, string yes, string later, string no) => new AndroidRateUsPopUp();
+}
+
+public static class AndroidSocialGate
+{
+	public static event Action<bool, string> OnShareIntentCallback;
+
+	public static void StartShareIntent(string caption, string message, string packageNamePattern = "") { }
+	public static void StartShareIntent(string caption, string message, Texture2D texture, string packageNamePattern = "") { }
+}
