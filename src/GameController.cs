@@ -772,6 +772,7 @@ public class GameController : MonoBehaviour {
 					}
 
 					//Start turn.
+					movePreviewController.DisplayMovePreview();
 					canTap = true;
 					player.isBusy = true;
 					// The player script clears isBusy when its action finishes; until then the

@@ -41,11 +41,15 @@ public class MovePreviewController : MonoBehaviour {
 				break;
 			}
 		}
+		foreach(Tile tile in tilesHighlighted){
+			tile.previewSprite.gameObject.SetActive(true);
+		}
 	}
 
 	public void HideMoveDisplay(){
 		foreach(Tile tile in tilesHighlighted){
 			tile.isAffectedByEnemy = false;
+			tile.previewSprite.gameObject.SetActive(false);
 		}
 		tilesHighlighted.Clear();
 	}

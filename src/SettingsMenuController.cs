@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class SettingsMenuController : MonoBehaviour {
+
+	public void Display() {
+	}
+}
