@@ -869,7 +869,7 @@ public class GameController : MonoBehaviour {
 										Unit.AbilityType aType = enemyToAttack.GetComponent<AI>().nextAbilityType;
 
 										//Stay.
-										if(aType == Unit.AbilityType.none || aType == Unit.AbilityType.ranged){ //none can't happen for mimic.
+										if(aType == Unit.AbilityType.none || aType == Unit.AbilityType.meele || aType == Unit.AbilityType.ranged){ //none can't happen for mimic.
 											unitAttacked = true;
 											enemyToAttack.canAct = false;
 											enemyToAttack.GetComponent<AI>().Attack ();

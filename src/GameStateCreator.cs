@@ -56,6 +56,7 @@ public class GameStateCreator : MonoBehaviour
                 _tile.transform.parent = GC.tileAnchor;
                 _tile.transform.localPosition = new Vector3(GC.gridXPos[x], GC.gridYPos[y] + 44);
                 GC.grid[x, y] = _tile;
+                GC.levelController.ClearTile(_tile);
 
                 _tile.ID = gameState.tiles[index].ID;
                 _tile.x = gameState.tiles[index].x;

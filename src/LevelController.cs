@@ -38,7 +38,7 @@ public class LevelController : MonoBehaviour {
 	/// The pool hands tiles back as the last level left them. RuneTile and SpikeWall clear their
 	/// own part when the tile is despawned; the rest is cleared here.
 	/// </summary>
-	void ClearTile(Tile tile) {
+	public void ClearTile(Tile tile) {
 		if (tile.lavaParticle && tile.lavaParticle.transform.parent == tile.transform) {
 			PoolManager.Pools["Pool"].Despawn(tile.lavaParticle.transform, PoolManager.Pools["Pool"].transform);
 		}
