@@ -95,7 +95,7 @@ public static class Host
 		foreach (GameObject go in ActiveObjects())
 		{
 			tk2dUIItem item = go.name == name ? go.GetComponent<tk2dUIItem>() : null;
-			if (item == null) continue;
+			if (item == null || OffScreen(go)) continue;
 			if (item.Click()) return null;
 			seen = true;
 		}
@@ -130,6 +130,13 @@ public static class Host
 		return Report(false);
 	}
 
+	// The game hides some buttons by moving them far out of the camera's view (at the origin).
+	static bool OffScreen(GameObject go)
+	{
+		Vector3 p = go.transform.position;
+		return Mathf.Abs(p.x) > UIUtility.GetScreenWidth() || Mathf.Abs(p.y) > UIUtility.GetScreenHeight();
+	}
+
 	// Every active object: all carry one of the tags in use.
 	static IEnumerable<GameObject> ActiveObjects()
 	{
@@ -157,7 +164,7 @@ public static class Host
 				if (all || !shownTexts.TryGetValue(t, out string was) || was != t.text) sb.AppendLine(go.name + ": " + t.text.Replace("\n", " | "));
 			}
 			BoxCollider box = go.GetComponent<BoxCollider>();
-			if (go.GetComponent<tk2dUIItem>() && box && box.enabled) buttons.Add(go.name);
+			if (go.GetComponent<tk2dUIItem>() && box && box.enabled && !OffScreen(go)) buttons.Add(go.name);
 		}
 		shownTexts = texts;
 		Line(sb, all, "buttons: " + string.Join(" ", buttons), ref shownButtons);

@@ -55,6 +55,7 @@ public class LevelController : MonoBehaviour {
 		tile.isCracked = false;
 		tile.isAffectedByEnemy = false;
 		tile.sprite.color = new Color(1, 1, 1, 1);
+		tile.selectionSprite.transform.localPosition = Vector3.zero;
 		tile.previewSprite.gameObject.SetActive(false);
 		tile.ToggleSelectionSprite(false, false);
 	}
