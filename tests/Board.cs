@@ -1,10 +1,12 @@
 using System;
+using System.Reflection;
 using CodeStage.AntiCheat.ObscuredTypes;
 using Newtonsoft.Json;
 
 // A saved game drawn as text, opened the way the game resumes one (rows top to bottom):
 // . floor  , cracked  ~ lava  # wall  H hook wall  S spike wall  ^ v < > rune  E exit
 // P player  s shield  M melee  A archer  B bomber  R ram  K hook  F flyer  L blocker
+// 1 2 bomb with that fuse, thrown by the first bomber on the board (by itself if there is none)
 public static class Board
 {
 	const string Units = "PsMABRKFL";
@@ -38,8 +40,19 @@ public static class Board
 					t.unitType = (int)Types[Units.IndexOf(c)];
 					t.unitID = id++;
 				}
+				if (c == '1' || c == '2') {
+					t.hasUnit = true;
+					t.unitType = (int)Unit.UnitType.bomb;
+					t.unitID = id++;
+					t.bombUnitTimer = c - '0';
+				}
 				state.tiles.Add(t);
 			}
+		}
+		TileData thrower = state.tiles.Find(t => t.hasUnit && t.unitType == (int)Unit.UnitType.enemyBomb);
+		foreach (TileData t in state.tiles.FindAll(t => t.hasUnit && t.unitType == (int)Unit.UnitType.bomb)) {
+			t.bombThrownByX = (thrower ?? t).x;
+			t.bombThrownByY = (thrower ?? t).y;
 		}
 		state.gameData.ID = id;
 		return state;
@@ -58,4 +71,23 @@ public static class Board
 	public static string Play(params string[] rows) { return Play(State(rows)); }
 
 	public static GameController GC { get { return GameController.Instance; } }
+
+	// The example's drag or tap, with frames run only until the player's action is over, before
+	// the enemies act.
+	public static void Drag(string dir, int tiles) { GameSceneBuilder.Drag(dir, tiles); Settle(); }
+	public static void Tap(int x, int y) { GameSceneBuilder.Tap(x, y); Settle(); }
+	static void Settle() { for (int i = 0; i < 900 && GC.player.isBusy; i++) UnityEngine.EngineHost.Frame(); }
+
+	// Unity's Random, as the stand-in draws it, gives its lowest value until disposed (so a
+	// random branch is taken for sure).
+	public sealed class LowRandom : Random, IDisposable
+	{
+		static readonly FieldInfo Rng = typeof(UnityEngine.Random).GetField("rng", BindingFlags.NonPublic | BindingFlags.Static);
+		readonly object was = Rng.GetValue(null);
+		public LowRandom() { Rng.SetValue(null, this); }
+		public override int Next() { return 0; }
+		public override int Next(int min, int max) { return min; }
+		public override double NextDouble() { return 0; }
+		public void Dispose() { Rng.SetValue(null, was); }
+	}
 }
