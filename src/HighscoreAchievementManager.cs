@@ -8,8 +8,8 @@ public class HighscoreAchievementManager : MonoBehaviour {
 
 	public static HighscoreAchievementManager Instance {get; private set;}
 
-	private string highscoreNormalModeAndroid = "YOUR_LEADERBOARD_ID_NORMAL";
-	private string highscoreExpertModeAndroid = "YOUR_LEADERBOARD_ID_EXPERT";
+	private string highscoreNormalModeAndroid = "YOUR_GOOGLEPLAY_LEADERBOARD_ID_NORMAL";
+	private string highscoreExpertModeAndroid = "YOUR_GOOGLEPLAY_LEADERBOARD_ID_EXPERT";
 
 	public enum ScoreType { normal, expert }
 	public ScoreType scoreType;

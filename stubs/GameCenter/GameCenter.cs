@@ -1,4 +1,5 @@
-// Stand-in for the iOS Native plug-in's Game Center manager; for now it only compiles: no sign-in result is reported.
+// Stand-in for the iOS Native plug-in's Game Center manager: no real sign-in. Init authenticates the player
+// at once; loading scores succeeds once authenticated.
 using System;
 
 public enum GK_CollectionType { GLOBAL, FRIENDS }
@@ -16,6 +17,16 @@ public static class GameCenterManager
 	public static event Action<ISN_Result> OnAuthFinished;
 	public static event Action<GK_LeaderboardResult> OnScoresListLoaded;
 
-	public static void Init() { }
-	public static void LoadScore(string leaderboardId, int startRank, int length, GK_TimeSpan timeSpan, GK_CollectionType collection) { }
+	static bool authenticated;
+
+	public static void Init()
+	{
+		authenticated = true;
+		OnAuthFinished?.Invoke(new ISN_Result { IsSucceeded = true });
+	}
+
+	public static void LoadScore(string leaderboardId, int startRank, int length, GK_TimeSpan timeSpan, GK_CollectionType collection)
+	{
+		OnScoresListLoaded?.Invoke(new GK_LeaderboardResult { IsSucceeded = authenticated });
+	}
 }
