@@ -40,8 +40,26 @@ public static class MenuScenes
 		row.scoreText = Build.Text("scoreText", r, 370);
 		resultItemPrefab = row.gameObject;
 
-		unlockMenuPrefab = Menu<UnlockMenuController>("UnlockMenu").gameObject;
-		settingsMenuPrefab = Menu<SettingsMenuController>("SettingsMenu").gameObject;
+		UnlockMenuController unlock = Menu<UnlockMenuController>("UnlockMenu");
+		unlock.closeButton = Close(unlock.transform);
+		unlock.descText = Build.Text("descText", unlock.transform, 0, 200);
+		unlock.buyButton = Build.Button("buyButton", unlock.transform, 0, -250, 600, 180);
+		unlock.buyButtonText = Build.Label(unlock.buyButton);
+		unlock.MenuParticlePrefab = menuParticlePrefab;
+		unlockMenuPrefab = unlock.gameObject;
+
+		SettingsMenuController settings = Menu<SettingsMenuController>("SettingsMenu");
+		settings.closeButton = Close(settings.transform);
+		settings.soundButton = Build.Button("soundButton", settings.transform, 0, 300, 600, 160);
+		settings.soundButtonText = Build.Label(settings.soundButton);
+		settings.musicButton = Build.Button("musicButton", settings.transform, 0, 100, 600, 160);
+		settings.musicButtonText = Build.Label(settings.musicButton);
+		settings.helpButton = Build.Button("helpButton", settings.transform, 0, -100, 600, 160);
+		settings.helpButtonText = Build.Label(settings.helpButton);
+		settings.tutorialButton = Build.Button("tutorialButton", settings.transform, 0, -300, 600, 160);
+		settings.tutorialButtonText = Build.Label(settings.tutorialButton);
+		settings.MenuParticlePrefab = menuParticlePrefab;
+		settingsMenuPrefab = settings.gameObject;
 
 		LoginMenuController login = Menu<LoginMenuController>("LoginMenu");
 		login.closeButton = Close(login.transform);

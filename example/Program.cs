@@ -168,7 +168,9 @@ public static class Host
 		}
 		shownTexts = texts;
 		Line(sb, all, "buttons: " + string.Join(" ", buttons), ref shownButtons);
-		Line(sb, all, "music: " + string.Join(" ", AudioController.Playing.Where(id => id.EndsWith("Music")).Distinct()), ref shownMusic);
+		string music = string.Join(" ", AudioController.Playing.Where(id => id.EndsWith("Music")).Distinct());
+		if (music != "" && AudioController.GetCategoryVolume("Music") == 0) music += " (muted)";
+		Line(sb, all, "music: " + music, ref shownMusic);
 		string board = GameSceneBuilder.DescribeBoard();
 		if (board != null) Line(sb, all, board + "\n", ref shownBoard);
 		else shownBoard = null;

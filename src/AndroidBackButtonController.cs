@@ -1,6 +1,7 @@
 using UnityEngine;
 using Heyzap;
 using System.Collections.Generic;
+using CodeStage.AntiCheat.ObscuredTypes;
 
 public class AndroidBackButtonController : MonoBehaviour {
 
@@ -10,6 +11,14 @@ public class AndroidBackButtonController : MonoBehaviour {
 
         // Survives scene loads, so Update picks its handling by the current scene name.
         DontDestroyOnLoad(gameObject);
+
+        // Made once at program start: sound and music (on until the player turns them off) are
+        // applied as the pause menu applies them, and the title intro plays once per start.
+        ObscuredPrefs.SetBool("sound", ObscuredPrefs.GetBool("sound", true));
+        ObscuredPrefs.SetBool("music", ObscuredPrefs.GetBool("music", true));
+        AudioController.SetCategoryVolume("Sound", ObscuredPrefs.GetBool("sound") ? 0.5f : 0.0f);
+        AudioController.SetCategoryVolume("Music", ObscuredPrefs.GetBool("music") ? 0.5f : 0.0f);
+        ObscuredPrefs.SetBool("showIntro", true);
     }
 
     void Update()

@@ -12,14 +12,22 @@ public class GifRecorderController : MonoBehaviour
     {
         // cam must be assigned and carry a Recorder component before Start runs.
         recorder = cam.GetComponent<Recorder>();
+        recorder.OnFileSaveProgress += OnFileSaveProgress;
     }
 
     public void StartRecord()
     {
+        recorder.Record();
     }
 
     public void StopRecord(bool save = false)
     {
+        recorder.Pause();
+        if (save)
+        {
+            recorder.OnFileSaved += OnFileSaved;
+            recorder.Save();
+        }
     }
 
     void OnFileSaveProgress(int id, float percent)

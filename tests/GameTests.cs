@@ -185,4 +185,26 @@ public class GameTests
 		Assert.False(second.isStunned);
 		Assert.True(GC.canLeapStun);
 	}
+
+	[Fact]
+	public void ADeathSavesAGifAndLogsItsPath()
+	{
+		Board.Play(Board.State(new[] {
+			"..........",
+			"..........",
+			"..........",
+			"..........",
+			"...P......",
+			"....M.....",
+			"..........",
+			"..........",
+			"#.........",
+			"M#.......E" }, health: 1));
+		Host.Command("press shieldButton");
+		string shown = Host.Command("drag right 1") + Host.Command("wait 2");
+		Assert.True(GC.player.isDead);
+		string path = shown.Split('\n').Single(l => l.StartsWith("GIF: ")).Substring(5);
+		Assert.True(System.IO.File.Exists(path));
+		System.IO.File.Delete(path);
+	}
 }

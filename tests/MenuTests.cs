@@ -1,7 +1,6 @@
 using System.Linq;
 using CodeStage.AntiCheat.ObscuredTypes;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using Xunit;
 
 public class MenuTests
@@ -22,8 +21,8 @@ public class MenuTests
 	public void HelpShowsEightCreaturesAndClosesToTheMenu()
 	{
 		Session.Open();
-		SceneManager.LoadScene("HelpScene");
-		string shown = Host.Command("wait 1");
+		Host.Command("press settingsButton");
+		string shown = Host.Command("press helpButton");
 		Assert.Contains("[HelpScene]", shown);
 		HelpController help = GameObject.Find("HelpController").GetComponent<HelpController>();
 		Assert.Equal(8, help.unitTexts.Count);

@@ -1,4 +1,4 @@
-// Stand-in for the Android Native plug-in's message box, rate pop-up and share intent; for now it only compiles: nothing is shown.
+// Stand-in for the Android Native plug-in's message box, rate pop-up and share intent; the message box prints its title and text, the others only compile.
 using System;
 using UnityEngine;
 
@@ -8,7 +8,11 @@ public class AndroidMessage
 {
 	public event Action<AndroidDialogResult> ActionComplete;
 
-	public static AndroidMessage Create(string title, string message) => new AndroidMessage();
+	public static AndroidMessage Create(string title, string message)
+	{
+		Debug.Log("dialog: " + title + " | " + message);
+		return new AndroidMessage();
+	}
 }
 
 public class AndroidRateUsPopUp
