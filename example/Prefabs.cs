@@ -435,7 +435,14 @@ public static partial class GameSceneBuilder
 	static GameObject RetryMenuPrefab()
 	{
 		GameObject root = EngineHost.CreatePrefab("RetryMenu");
-		root.AddComponent<RetryMenuController>();
+		RetryMenuController m = root.AddComponent<RetryMenuController>();
+		Transform t = root.transform;
+		m.holderChains = new[] { Tiled("holderChain0", t, "chain", 40, 1200, -300, 900), Tiled("holderChain1", t, "chain", 40, 1200, 300, 900) };
+		m.bg = Sliced("bg", t, "menuBg", 900, 700);
+		m.descText = Text("descText", t, "", 0, 150);
+		m.yesButton = Button("yesButton", t, "button", -200, -150, 350, 160, out m.yesButtonSprite, out m.yesButtonText);
+		m.noButton = Button("noButton", t, "button", 200, -150, 350, 160, out m.noButtonSprite, out m.noButtonText);
+		m.MenuParticlePrefab = menuParticlePrefab;
 		return root;
 	}
 }
