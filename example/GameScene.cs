@@ -219,6 +219,14 @@ public static partial class GameSceneBuilder
 		return gc.isPlayerTurn && gc.canTap && gc.player.isBusy && !gc.player.isDead;
 	}
 
+	// The tutorial's text bubbles on screen.
+	public static IEnumerable<tk2dTextMesh> TutorialBubbleTexts()
+	{
+		GameController gc = GameController.Instance;
+		if (gc == null || gc.gameAnchor == null || ObscuredPrefs.GetString("gameMode") != "tutorial") yield break;
+		foreach (TextBubble bubble in gc.gameAnchor.GetComponentsInChildren<TextBubble>()) yield return bubble.text;
+	}
+
 	// ---- the board as text ----
 
 	const string Legend = "legend: . floor  , cracked  ~ lava  # wall  H hook wall  S spike wall  ^v<> rune  E exit  O open exit  C chest | "
@@ -324,6 +332,15 @@ public static partial class GameSceneBuilder
 			sb.AppendLine();
 		}
 		if (spikes.Count > 0) sb.Append("spikes: ").AppendLine(string.Join(", ", spikes));
+		// The tutorial's arrows hang above what they point at.
+		var arrows = new List<string>();
+		foreach (GameObject go in GameObject.FindGameObjectsWithTag("Untagged"))
+		{
+			if (!go.GetComponent<TutorialArrow>()) continue;
+			Tile target = go.transform.parent.GetComponent<Tile>();
+			arrows.Add(target ? target.x + "/" + target.y : go.transform.parent.name);
+		}
+		if (arrows.Count > 0) sb.Append("arrow at: ").AppendLine(string.Join(", ", arrows));
 		if (mimics.Count > 0) sb.Append("mimics: ").AppendLine(string.Join(", ", mimics));
 		sb.Append(Legend);
 		return sb.ToString();

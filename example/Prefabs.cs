@@ -336,7 +336,7 @@ public static partial class GameSceneBuilder
 		TextBubble b = root.AddComponent<TextBubble>();
 		b.shadow = Sliced("shadow", root.transform, "bubbleShadow", 400, 200, 10, -10);
 		b.bg = Sliced("bg", root.transform, "bubble", 400, 200);
-		b.text = Text("text", root.transform, "");
+		b.text = Text("bubbleText", root.transform, "");
 		return root;
 	}
 

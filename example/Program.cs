@@ -126,8 +126,20 @@ public static class Host
 			if (passed >= minSeconds && !sceneBuilt && GameSceneBuilder.WaitingForInput() && !MenuScenes.SceneChangePending() || passed >= minSeconds + 60f) break;
 			sceneBuilt = false;
 			EngineHost.Frame();
+			NoteBubbles();
 		}
 		return Report(false);
+	}
+
+	// A text bubble of the tutorial can come and go within one command: it is printed as it shows.
+	static void NoteBubbles()
+	{
+		foreach (tk2dTextMesh t in GameSceneBuilder.TutorialBubbleTexts())
+		{
+			if (t.color.a <= 0 || shownTexts.TryGetValue(t, out string was) && was == t.text) continue;
+			shownTexts[t] = t.text;
+			printed.AppendLine(t.name + ": " + t.text.Replace("\n", " | "));
+		}
 	}
 
 	// The game hides some buttons by moving them far out of the camera's view (at the origin).

@@ -119,65 +119,11 @@ public class LevelController : MonoBehaviour {
 			}
 		}
 
-		int walls = RandomRange(5, 9);
-		for (int i = 0; i < walls; i++) {
-			SetWall(TakeRandomTile(freeTiles));
+		if (ObscuredPrefs.GetString("gameMode") == "tutorial") {
+			BuildTutorialBoard();
 		}
-
-		int hookWalls = RandomRange(1, 3);
-		for (int i = 0; i < hookWalls; i++) {
-			Tile tile = TakeRandomTile(freeTiles);
-			SetWall(tile);
-			tile.isHookWall = true;
-			tile.sprite.SetSprite("tileWallGold");
-			if (GC.depth == GC.maxDepth) {
-				tile.sprite.SetSprite("tileWallGold_Gold");
-			}
-			tile.name = "Hook Wall " + tile.x + "/" + tile.y;
-		}
-
-		int spikeWalls = GC.depth / 3;
-		for (int i = 0; i < spikeWalls; i++) {
-			Tile tile = TakeRandomTile(freeTiles);
-			SetWall(tile);
-			tile.isSpikeWall = true;
-			SpikeWall spikeWall = tile.gameObject.AddComponent<SpikeWall>();
-			spikeWall.tile = tile;
-
-			// One bit per side, never none: 1 top, 2 bottom, 4 left, 8 right.
-			int sides = RandomRange(1, 16);
-			spikeWall.hasSpikesTop = (sides & 1) != 0;
-			spikeWall.hasSpikesBottom = (sides & 2) != 0;
-			spikeWall.hasSpikesLeft = (sides & 4) != 0;
-			spikeWall.hasSpikesRight = (sides & 8) != 0;
-			tile.spikeSpriteTop.gameObject.SetActive(spikeWall.hasSpikesTop);
-			tile.spikeSpriteBottom.gameObject.SetActive(spikeWall.hasSpikesBottom);
-			tile.spikeSpriteLeft.gameObject.SetActive(spikeWall.hasSpikesLeft);
-			tile.spikeSpriteRight.gameObject.SetActive(spikeWall.hasSpikesRight);
-			tile.name = "Spike Wall " + tile.x + "/" + tile.y;
-			spikeWall.setupDone = true;
-		}
-
-		int lava = 2 + GC.depth / 2 + RandomRange(0, 2);
-		for (int i = 0; i < lava; i++) {
-			SetLava(TakeRandomTile(freeTiles));
-		}
-
-		int runes = RandomRange(1, 4);
-		for (int i = 0; i < runes; i++) {
-			Tile tile = TakeRandomTile(freeTiles);
-			RuneTile runeTile = tile.gameObject.AddComponent<RuneTile>();
-			runeTile.tile = tile;
-			runeTile.Setup(true);
-			tile.name = "Floor Rune " + tile.x + "/" + tile.y;
-		}
-
-		UpdateVisuals();
-
-		// Cracks read their left neighbour, so they come after every tile has its kind.
-		int cracks = GC.depth / 4 + RandomRange(0, 2);
-		for (int i = 0; i < cracks; i++) {
-			TakeRandomTile(freeTiles).Crack();
+		else {
+			AddRandomTiles(freeTiles);
 		}
 
 		// Player, enemies and, at the end, the exit.
@@ -208,6 +154,111 @@ public class LevelController : MonoBehaviour {
 	}
 
 	/// <summary>
+	/// Walls, hook walls, spike walls, lava, runes and cracks go on cells drawn from freeTiles, so
+	/// no cell gets two of them.
+	/// </summary>
+	void AddRandomTiles(List<Tile> freeTiles) {
+		int walls = RandomRange(5, 9);
+		for (int i = 0; i < walls; i++) {
+			SetWall(TakeRandomTile(freeTiles));
+		}
+
+		int hookWalls = RandomRange(1, 3);
+		for (int i = 0; i < hookWalls; i++) {
+			SetHookWall(TakeRandomTile(freeTiles));
+		}
+
+		int spikeWalls = GC.depth / 3;
+		for (int i = 0; i < spikeWalls; i++) {
+			// One bit per side, never none: 1 top, 2 bottom, 4 left, 8 right.
+			SetSpikeWall(TakeRandomTile(freeTiles), RandomRange(1, 16));
+		}
+
+		int lava = 2 + GC.depth / 2 + RandomRange(0, 2);
+		for (int i = 0; i < lava; i++) {
+			SetLava(TakeRandomTile(freeTiles));
+		}
+
+		int runes = RandomRange(1, 4);
+		for (int i = 0; i < runes; i++) {
+			Tile tile = TakeRandomTile(freeTiles);
+			RuneTile runeTile = tile.gameObject.AddComponent<RuneTile>();
+			runeTile.tile = tile;
+			runeTile.Setup(true);
+			tile.name = "Floor Rune " + tile.x + "/" + tile.y;
+		}
+
+		UpdateVisuals();
+
+		// Cracks read their left neighbour, so they come after every tile has its kind.
+		int cracks = GC.depth / 4 + RandomRange(0, 2);
+		for (int i = 0; i < cracks; i++) {
+			TakeRandomTile(freeTiles).Crack();
+		}
+	}
+
+	void SetHookWall(Tile tile) {
+		SetWall(tile);
+		tile.isHookWall = true;
+		tile.sprite.SetSprite("tileWallGold");
+		if (GC.depth == GC.maxDepth) {
+			tile.sprite.SetSprite("tileWallGold_Gold");
+		}
+		tile.name = "Hook Wall " + tile.x + "/" + tile.y;
+	}
+
+	void SetSpikeWall(Tile tile, int sides) {
+		SetWall(tile);
+		tile.isSpikeWall = true;
+		SpikeWall spikeWall = tile.gameObject.AddComponent<SpikeWall>();
+		spikeWall.tile = tile;
+		spikeWall.hasSpikesTop = (sides & 1) != 0;
+		spikeWall.hasSpikesBottom = (sides & 2) != 0;
+		spikeWall.hasSpikesLeft = (sides & 4) != 0;
+		spikeWall.hasSpikesRight = (sides & 8) != 0;
+		tile.spikeSpriteTop.gameObject.SetActive(spikeWall.hasSpikesTop);
+		tile.spikeSpriteBottom.gameObject.SetActive(spikeWall.hasSpikesBottom);
+		tile.spikeSpriteLeft.gameObject.SetActive(spikeWall.hasSpikesLeft);
+		tile.spikeSpriteRight.gameObject.SetActive(spikeWall.hasSpikesRight);
+		tile.name = "Spike Wall " + tile.x + "/" + tile.y;
+		spikeWall.setupDone = true;
+	}
+
+	/// <summary>
+	/// The tutorial's board, rows top to bottom: # wall, H hook wall, S spike wall (spikes on every
+	/// side), ~ lava, E exit, . floor. The player starts on 1/1 (SpawnController); TutorialController
+	/// brings the enemies in.
+	/// </summary>
+	static readonly string[] tutorialBoard = {
+		"##########",
+		"#.....~.H#",
+		"#........#",
+		"#.#......#",
+		"#..~.....#",
+		"#.......~#",
+		"~........#",
+		"#........#",
+		"#E..S....#",
+		"##########",
+	};
+	Tile tutorialExit;
+
+	void BuildTutorialBoard() {
+		for (int y = 0; y < GC.gridHeight; y++) {
+			for (int x = 0; x < GC.gridWidth; x++) {
+				switch (tutorialBoard[y][x]) {
+					case '#': SetWall(GC.grid[x, y]); break;
+					case 'H': SetHookWall(GC.grid[x, y]); break;
+					case 'S': SetSpikeWall(GC.grid[x, y], 15); break;
+					case '~': SetLava(GC.grid[x, y]); break;
+					case 'E': tutorialExit = GC.grid[x, y]; break;
+				}
+			}
+		}
+		UpdateVisuals();
+	}
+
+	/// <summary>
 	/// Makes one free floor tile the exit, locked until the level is cleared, as GameStateCreator
 	/// restores it. On the last depth a chest stands on it instead.
 	/// </summary>
@@ -224,6 +275,9 @@ public class LevelController : MonoBehaviour {
 		}
 
 		Tile exitTile = possibleExitTiles[RandomRange(0, possibleExitTiles.Count)];
+		if (ObscuredPrefs.GetString("gameMode") == "tutorial") {
+			exitTile = tutorialExit;
+		}
 		exitTile.isExit = true;
 		exitTile.isExitLocked = true;
 		exitTile.name = "Exit " + exitTile.x + "/" + exitTile.y;

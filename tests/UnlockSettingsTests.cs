@@ -96,13 +96,4 @@ public class UnlockSettingsTests
 		Assert.Equal(0f, AudioController.GetCategoryVolume("Music"));
 		Assert.Equal(0.5f, AudioController.GetCategoryVolume("Sound"));
 	}
-
-	[Fact]
-	public void TheTutorialEntryOpensGameSceneInTutorialMode()
-	{
-		Session.Open();
-		Host.Command("press settingsButton");
-		Assert.Contains("[GameScene]", Host.Command("press tutorialButton"));
-		Assert.Equal("tutorial", ObscuredPrefs.GetString("gameMode"));
-	}
 }

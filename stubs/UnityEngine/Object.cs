@@ -70,6 +70,7 @@ namespace UnityEngine
 
 		public Coroutine StartCoroutine(IEnumerator routine) => Engine.StartCoroutine(this, routine);
 		public void StopCoroutine(IEnumerator routine) => Engine.StopCoroutine(Engine.routines.Find(c => c.owner == this && c.routine == routine));
+		public void StopAllCoroutines() => Engine.StopAllCoroutines(this);
 		public static void print(object message) => Debug.Log(message);
 	}
 
