@@ -226,6 +226,7 @@ public class DailyController : MonoBehaviour {
             // and asks for the ID again.
             CodeStage.AntiCheat.ObscuredTypes.ObscuredPrefs.SetString("fixedDailyTime", string.Empty);
             CodeStage.AntiCheat.ObscuredTypes.ObscuredPrefs.Save();
+            ToggleMainUIInteraction(true);
             DisplayError(DailyErrorController.DailyErrorType.servererror);
         }
     }

@@ -1,4 +1,4 @@
-// Stand-in for the Android Native plug-in's message box, rate pop-up and share intent; the message box prints its title and text, the others only compile.
+// Stand-in for the Android Native plug-in's message box, rate pop-up and share intent; the message box and the share intent print what they would show, the rate pop-up only compiles.
 using System;
 using UnityEngine;
 
@@ -26,6 +26,6 @@ public static class AndroidSocialGate
 {
 	public static event Action<bool, string> OnShareIntentCallback;
 
-	public static void StartShareIntent(string caption, string message, string packageNamePattern = "") { }
-	public static void StartShareIntent(string caption, string message, Texture2D texture, string packageNamePattern = "") { }
+	public static void StartShareIntent(string caption, string message, string packageNamePattern = "") { Debug.Log("share " + caption + ": " + message + " (no image)"); }
+	public static void StartShareIntent(string caption, string message, Texture2D texture, string packageNamePattern = "") { Debug.Log("share " + caption + ": " + message + " (image " + texture.width + "x" + texture.height + ")"); }
 }
