@@ -88,9 +88,15 @@ public static class Host
 		return RunUntilWaiting(Math.Max(seconds, 1f));
 	}
 
-	// Clicks the visible button of that name, as a finger on it would.
+	// Clicks the visible button of that name, as a finger on it would; rated, remind or declined
+	// answers the rate pop-up.
 	static string Press(string name)
 	{
+		if (AndroidRateUsPopUp.Shown != null && Enum.TryParse(name, true, out AndroidDialogResult choice))
+		{
+			AndroidRateUsPopUp.Shown.Choose(choice);
+			return null;
+		}
 		bool seen = false;
 		foreach (GameObject go in ActiveObjects())
 		{

@@ -6,9 +6,9 @@ using UnityEngine;
 using Xunit;
 
 // Death and the retry menu (job 15), the retry from the level's first turn (job 18) through the
-// no-ad rewarded video (job 21), and the local result table (job 16). On the board the archer
-// shoots on the first enemy turn; the player's next step right is into the ram's column, and the
-// ram knocks the player into the lava.
+// no-ad rewarded video (job 21), and the result menu's local table and rate pop-up (job 16). On
+// the board the archer shoots on the first enemy turn; the player's next step right is into the
+// ram's column, and the ram knocks the player into the lava.
 public class RetryTests
 {
 	static GameController GC { get { return Board.GC; } }
@@ -140,5 +140,18 @@ public class RetryTests
 		Score only = Assert.Single(JsonConvert.DeserializeObject<Highscores>(ObscuredPrefs.GetString("highscoresexpert")).scores);
 		Assert.Equal(2, only.depth);
 		Assert.Equal(normal, ObscuredPrefs.GetString("highscoresnormal"));
+	}
+
+	// The thirtieth result asks for a rating; "later" starts the count again.
+	[Fact]
+	public void TheThirtiethResultShowsTheRatePopUpAndLaterCountsAgain()
+	{
+		GameState state = DeathBoard();
+		state.gameData.hasRetried = true;
+		Play(state, "normal", () => ObscuredPrefs.SetInt("rateCounter", 29));
+		Assert.Contains("rate pop-up: " + LanguageManager.GetText("game.rate.title"), Die());
+		Host.Command("press remind");
+		Assert.Equal(0, ObscuredPrefs.GetInt("rateCounter"));
+		Assert.False(ObscuredPrefs.GetBool("hasRated"));
 	}
 }

@@ -1,4 +1,4 @@
-// Stand-in for the Android Native plug-in's message box, rate pop-up and share intent; the message box and the share intent print what they would show, the rate pop-up only compiles.
+// Stand-in for the Android Native plug-in's message box, rate pop-up and share intent; each prints what it would show; the rate pop-up takes the player's choice from the host.
 using System;
 using UnityEngine;
 
@@ -19,7 +19,20 @@ public class AndroidRateUsPopUp
 {
 	public event Action<AndroidDialogResult> ActionComplete;
 
-	public static AndroidRateUsPopUp Create(string title, string message, string url, string yes, string later, string no) => new AndroidRateUsPopUp();
+	// The pop-up on screen until the host gives the player's choice (RATED, REMIND or DECLINED).
+	public static AndroidRateUsPopUp Shown { get; private set; }
+
+	public static AndroidRateUsPopUp Create(string title, string message, string url, string yes, string later, string no)
+	{
+		Debug.Log("rate pop-up: " + title + " | " + message + " | rated: " + yes + ", remind: " + later + ", declined: " + no);
+		return Shown = new AndroidRateUsPopUp();
+	}
+
+	public void Choose(AndroidDialogResult result)
+	{
+		Shown = null;
+		ActionComplete?.Invoke(result);
+	}
 }
 
 public static class AndroidSocialGate
