@@ -236,6 +236,8 @@ public class InteractionController : MonoBehaviour {
 											StartCoroutine(GC.player.GetComponent<AnimationController>().CoChangePlayerAnimation(AnimationController.PlayerAnimation.shield, 99));
 											GC.canTap = true;
 										}
+									} else {
+										GC.canTap = true;
 									}
 								} else {
 									GC.gifRecorderController.StartRecord();
@@ -287,6 +289,8 @@ public class InteractionController : MonoBehaviour {
 											StartCoroutine(GC.player.GetComponent<AnimationController>().CoChangePlayerAnimation(AnimationController.PlayerAnimation.hookInactive, 99));
 											GC.canTap = true;
 										}
+									} else {
+										GC.canTap = true;
 									}
 								} else {
 									AudioController.Play("hookThrow");

@@ -20,7 +20,8 @@ public class TutorialTests
 
 	// Each command as the bubble before it asks, the step it leads to and where that step's arrow
 	// points ("" for none). Wrong moves are allowed by the steps they are made in: a bash that
-	// ends elsewhere at step 11 and the fight at step 18.
+	// ends elsewhere at step 11 and the fight at step 18; a bash at step 20, which asks for a
+	// button, is dropped.
 	static readonly object[][] Moves = {
 		new object[] { "press shieldButton", 3, "1/3" },
 		new object[] { "drag down 2", 4, "1/6" },
@@ -39,6 +40,7 @@ public class TutorialTests
 		new object[] { "drag right 3", 19, "8/4" },
 		new object[] { "press shieldButton", 19, "8/4" },
 		new object[] { "drag right 2", 20, "leapButton" },
+		new object[] { "drag left 1", 20, "leapButton" },
 		new object[] { "press leapButton", 22, "8/6" },
 		new object[] { "tap 8 6", 23, "8/8" },
 		new object[] { "press shieldButton", 23, "8/8" },
