@@ -150,7 +150,7 @@ public static class MenuScenes
 
 		IntroController intro = Build.Add<IntroController>("IntroController");
 		intro.logo = Build.Sprite("logo", anchor, 0, -280);
-		intro.enyo = Build.Sprite("enyo", anchor, -23, -554);
+		intro.enyo = Build.Sprite("hero", anchor, -23, -554);
 		intro.monstersMiddle = Build.Sprite("monstersMiddle", anchor, 49, -1545);
 		intro.monstersFront = Build.Sprite("monstersFront", anchor, 0, -1728);
 		intro.desktop = Build.Obj("desktop", anchor).transform;

@@ -93,7 +93,7 @@ public class InteractionController : MonoBehaviour {
 
 	void OnDrag(DragGesture gesture) {
 		if (GC.canTap && GC.isPause == false) {
-			// Leap is chosen by tap, and none means no action is selected, so drags are ignored
+			// Leap is chosen by tap, and idle means no action is selected, so drags are ignored
 			// for both.
 			if (GC.activeAction != GameController.ActiveAction.leap && GC.activeAction != GameController.ActiveAction.idle) {
 				if (gesture.Phase == ContinuousGesturePhase.Started) {

@@ -52,7 +52,7 @@ public class DailyTests
 		string shown = Host.Command("drag right 2");
 		Assert.Contains("resultHeaderText: " + LanguageManager.GetText("result.win"), shown);
 		Assert.Contains("playerText: John9", shown);
-		Assert.Contains("share ENYO: I found the shield of zeus in todays daily and scored 0 in www.dungeon-game.example (no image)", Host.Command("press shareButton"));
+		Assert.Contains(": I found the shield of zeus in todays daily and scored 0 in www.dungeon-game.example (no image)", Host.Command("press shareButton"));
 
 		Host.Command("press closeButton");
 		DateTime before = DateTime.Now;

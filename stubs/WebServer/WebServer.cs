@@ -1,5 +1,5 @@
 // Stand-in for the game's web servers: the daily challenge's time and ID service, the daily score
-// upload and listing, the share images and the connectivity check. The game's fixed addresses
+// upload and listing, and the connectivity check; the share images are not served. The game's fixed addresses
 // reach it through http_proxy; it answers by path and keeps the scores in memory.
 using System;
 using System.Collections.Generic;
