@@ -11,6 +11,7 @@ public class AnimationController : MonoBehaviour
 {
     private Unit unit;
     public Unit.AbilityType currentActiveAbility;
+    private int playerAnimationCount;
 
 	void Awake ()
     {
@@ -477,6 +478,7 @@ public class AnimationController : MonoBehaviour
     /// </summary>
     public IEnumerator CoChangePlayerAnimation(PlayerAnimation anim, int frame = 99)
     {
+        int animationCount = ++playerAnimationCount;
         GAFMovieClip[] GAFclips = unit.SWF.GetComponentsInChildren<GAFMovieClip>();
 
         foreach (GAFMovieClip GAFclip in GAFclips)
@@ -558,18 +560,21 @@ public class AnimationController : MonoBehaviour
                         }
 
                         // One-shot hook and shield poses fall back to their idle pose after a
-                        // fixed delay by starting this coroutine again.
+                        // fixed delay by starting this coroutine again, unless another animation
+                        // started meanwhile.
                         switch (anim)
                         {
                             case PlayerAnimation.hook:
                             case PlayerAnimation.hookInactive:
                                 yield return new WaitForSeconds(0.5f);
-                                StartCoroutine(CoChangePlayerAnimation(PlayerAnimation.hookIdle, 99));
+                                if (animationCount == playerAnimationCount)
+                                    StartCoroutine(CoChangePlayerAnimation(PlayerAnimation.hookIdle, 99));
                                 break;
                             case PlayerAnimation.shield:
                             case PlayerAnimation.shieldInactive:
                                 yield return new WaitForSeconds(0.4f);
-                                StartCoroutine(CoChangePlayerAnimation(PlayerAnimation.shieldIdle));
+                                if (animationCount == playerAnimationCount)
+                                    StartCoroutine(CoChangePlayerAnimation(PlayerAnimation.shieldIdle));
                                 break;
                         }
 

@@ -569,9 +569,9 @@ public class GameController : MonoBehaviour {
 			}
 			if(ObscuredPrefs.GetString ("gameMode") == "daily"){
 				dateTime = Convert.ToDateTime(ObscuredPrefs.GetString ("fixedDailyTime"));
-				// The daily seed is the day, month and year joined as text. Example: 5 March 2024
-				// gives "532024". Every player gets the same seed on the same date.
-				combinedString = dateTime.Day.ToString () + dateTime.Month.ToString () + dateTime.Year.ToString ();
+				// The daily seed is the two-digit day, two-digit month and year joined as text.
+				// Example: 5 March 2024 gives "05032024". Every player gets the same seed on the same date.
+				combinedString = dateTime.Day.ToString ("00") + dateTime.Month.ToString ("00") + dateTime.Year.ToString ();
 				seededRand = new FastRandom (int.Parse (combinedString));
 			}
 

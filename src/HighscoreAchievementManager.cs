@@ -20,14 +20,15 @@ public class HighscoreAchievementManager : MonoBehaviour {
 
 	void Awake()
 	{
-		if (Instance != null && Instance != this) { Destroy(gameObject); }
+		if (Instance != null && Instance != this) { Destroy(gameObject); return; }
 		Instance = this;
 		DontDestroyOnLoad(gameObject);
 	}
 
 	void OnDestroy()
 	{
-		Instance = null;
+		if (Instance == this)
+			Instance = null;
 	}
 	
 	void Start () {
@@ -39,14 +40,15 @@ public class HighscoreAchievementManager : MonoBehaviour {
 		}
 	}
 
+	// A mode with no kept score counts as synched, so no empty score is sent.
 	public void SynchHighscores(){
-		if(!ObscuredPrefs.GetBool("highscoreSynchedForlastGame"+ScoreType.normal)){
+		if(!ObscuredPrefs.GetBool("highscoreSynchedForlastGame"+ScoreType.normal, true)){
 			score = ObscuredPrefs.GetInt("lastGameHighscore"+ScoreType.normal);
 			scoreType = ScoreType.normal;
 			SubmitScore(score, scoreType);
 		}
 
-		if(!ObscuredPrefs.GetBool("highscoreSynchedForlastGame"+ScoreType.expert)){
+		if(!ObscuredPrefs.GetBool("highscoreSynchedForlastGame"+ScoreType.expert, true)){
 			score = ObscuredPrefs.GetInt("lastGameHighscore"+ScoreType.expert);
 			scoreType = ScoreType.expert;
 			SubmitScore(score, scoreType);
@@ -56,6 +58,10 @@ public class HighscoreAchievementManager : MonoBehaviour {
 	public void SubmitScore(int s, ScoreType t){	
 		score = s;
 		scoreType = t;
+		// Each mode's score waits under its own keys until its board answers.
+		ObscuredPrefs.SetBool("highscoreSynchedForlastGame"+t, false);
+		ObscuredPrefs.SetInt("lastGameHighscore"+t, s);
+		ObscuredPrefs.Save();
 		if(GooglePlayConnection.State == GPConnectionState.STATE_CONNECTED){
 			GooglePlayManager.ActionScoreSubmited += OnScoreSubmited;
 			switch(scoreType){
@@ -67,6 +73,7 @@ public class HighscoreAchievementManager : MonoBehaviour {
 				break;
 			}
 		}else{
+			GooglePlayConnection.ActionConnectionResultReceived -= ActionConnectionResultReceived;
 			GooglePlayConnection.ActionConnectionResultReceived += ActionConnectionResultReceived;
 			GooglePlayConnection.Instance.Connect();
 
@@ -80,17 +87,17 @@ public class HighscoreAchievementManager : MonoBehaviour {
 		if(result.IsSuccess){
 			ObscuredPrefs.SetBool("authBefore", true);
 			ObscuredPrefs.Save();
-			SubmitScore(score, scoreType);
+			SynchHighscores();
 		}
 	}
 
 	void OnScoreSubmited (GP_LeaderboardResult result){
 		GooglePlayManager.ActionScoreSubmited -= OnScoreSubmited;
+		ScoreType type = result.Leaderboard.Id == highscoreExpertModeAndroid ? ScoreType.expert : ScoreType.normal;
 		if(result.IsSucceeded){
-			ObscuredPrefs.SetBool("highscoreSynchedForlastGame"+scoreType, true);
+			ObscuredPrefs.SetBool("highscoreSynchedForlastGame"+type, true);
 		}else{
-			ObscuredPrefs.SetBool("highscoreSynchedForlastGame"+scoreType, false);
-			ObscuredPrefs.SetInt("lastGameHighscore"+scoreType, score);
+			ObscuredPrefs.SetBool("highscoreSynchedForlastGame"+type, false);
 		}
 		ObscuredPrefs.Save();
 

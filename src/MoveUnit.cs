@@ -281,6 +281,7 @@ public class MoveUnit : MonoBehaviour {
 				GC.uiController.ToggleDashButton (false);
 				GC.uiController.UpdateButtonUI ();
 				GC.uiController.ToggleActiveButton ();
+				GC.units.Remove (unit);
 				PoolManager.Pools["Pool"].Despawn (unit.transform, PoolManager.Pools["Pool"].transform);
 
 			} else if (newUnit.unitType == Unit.UnitType.shield && unit.unitType == Unit.UnitType.player) {
@@ -292,6 +293,7 @@ public class MoveUnit : MonoBehaviour {
 				GC.uiController.ToggleDashButton (false);
 				GC.uiController.UpdateButtonUI ();
 				GC.uiController.ToggleActiveButton ();
+				GC.units.Remove (newUnit);
 				PoolManager.Pools["Pool"].Despawn (newUnit.transform, PoolManager.Pools["Pool"].transform);
 
 				int newX = newUnit.x;

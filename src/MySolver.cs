@@ -42,10 +42,9 @@ public class MySolver<TPathNode, TUserContext> : SpatialAStar<TPathNode, TUserCo
     }
 
 	/// <summary>
-	/// Step cost reuses the heuristic, so a straight step between neighbours costs 0 and a diagonal
-	/// step costs 1.
+	/// Step cost is the Manhattan distance, so a straight step between neighbours costs 1.
 	/// </summary>
 	protected override double NeighborDistance(SpatialAStar<TPathNode, TUserContext>.PathNode inStart, SpatialAStar<TPathNode, TUserContext>.PathNode inEnd) {
-		return Heuristic(inStart, inEnd);
+		return Math.Abs(inStart.X - inEnd.X) + Math.Abs(inStart.Y - inEnd.Y);
 	}
 }

@@ -83,6 +83,9 @@ public class ResultMenuController : MonoBehaviour
         csEncrypt.FlushFinalBlock();
 
         byte[] encrypted = msEncrypt.ToArray();
+        csEncrypt.Dispose();
+        encryptor.Dispose();
+        myRijndael.Dispose();
 
         return (System.Convert.ToBase64String(encrypted));
     }

@@ -113,10 +113,10 @@ public class SpawnController : MonoBehaviour
 			{
 				if(GC.grid[x, y].type == Tile.Type.floor && GC.grid[x, y].unit == null)
 				{
-					// The distance is measured in local units between tile and player transforms,
-					// so enemies never start within 250 units of the player, counted from the
-					// raised position set in SpawnPlayer.
-					if(Vector2.Distance(new Vector2(GC.grid[x, y].transform.localPosition.x, GC.grid[x, y].transform.localPosition.y), new Vector2(GameController.Instance.player.transform.localPosition.x, GameController.Instance.player.transform.localPosition.y)) > 250f)
+					// The distance is measured in local units between this tile and the player's
+					// tile, so enemies never start within 250 units of the player, whom SpawnPlayer
+					// leaves raised above its tile.
+					if(Vector2.Distance(new Vector2(GC.grid[x, y].transform.localPosition.x, GC.grid[x, y].transform.localPosition.y), new Vector2(GC.grid[GC.player.x, GC.player.y].transform.localPosition.x, GC.grid[GC.player.x, GC.player.y].transform.localPosition.y)) > 250f)
 					{
 						possibleSpawnTiles.Add(GC.grid[x, y]);
 					}	

@@ -203,6 +203,7 @@ public class TrophyController : MonoBehaviour {
 			catch {
 				InternetConnectivity = false;
 			}
+			www.Dispose();
 		}
 		
 		if (InternetConnectivity == true) {
@@ -254,6 +255,7 @@ public class TrophyController : MonoBehaviour {
 
 		leaderBoardType = lbt;
 		highscoreReach = hr;
+		highscoreReachAndroid = hr == GK_CollectionType.FRIENDS ? GPCollectionType.FRIENDS : GPCollectionType.GLOBAL;
 
 		switch(leaderBoardType) {
 
@@ -269,8 +271,7 @@ public class TrophyController : MonoBehaviour {
 
 		}
 
-		// Only the Google Play path is used. The reach passed is highscoreReachAndroid, not the hr
-		// argument.
+		// Only the Google Play path is used, with hr mapped to highscoreReachAndroid.
 		androidHighscoreManager.RequestHighscores(highscoreReachAndroid, selectedLeaderBoardIDAndroid);
 
 	}

@@ -14,6 +14,7 @@ public class TutorialArrow : MonoBehaviour {
 
 	public void PointTo(){
 		canPoint = true;
+		StopCoroutine(pointRoutine);
 		StartCoroutine(pointRoutine);
 		sprite.SortingOrder = GameController.Instance.layerManager.GetNextHighestSortingLayer();
 	}

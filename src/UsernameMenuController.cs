@@ -62,7 +62,9 @@ public class UsernameMenuController : MonoBehaviour
 			// hn_9!" becomes "John9".
 			string Str1p1 = Regex.Replace(usernameInput, @"\s+", string.Empty);
 			string regexStr = Regex.Replace(Str1p1, @"[^0-9a-zA-Z]+", string.Empty);
-			// The cleaned name may be empty even though the input was not.
+			// A name that cleans to nothing is not taken; the menu stays open.
+			if (string.IsNullOrEmpty(regexStr))
+				return;
 			ObscuredPrefs.SetString("username", regexStr);
 			ObscuredPrefs.Save();
 			usernameInputDone = true;

@@ -15,13 +15,15 @@ public class BombFlyerMimicTests
 
 	// The daily game of that day in March 2024, opened with the prefs DailyController leaves when
 	// it starts one. The day's seed makes its levels and mimics.
-	static void Daily(int day)
+	static void Daily(int day) { Daily(new DateTime(2024, 3, day)); }
+
+	internal static void Daily(DateTime day)
 	{
 		Session.Open(f => {
 			ObscuredPrefs.SetBool("isUnlocked", true);
 			ObscuredPrefs.SetString("gameMode", "daily");
 			ObscuredPrefs.SetBool("dailyDone", true);
-			ObscuredPrefs.SetString("fixedDailyTime", new DateTime(2024, 3, day).ToString());
+			ObscuredPrefs.SetString("fixedDailyTime", day.ToString());
 			ObscuredPrefs.Save();
 		});
 		LoadManager.LoadScene("GameScene");
@@ -203,31 +205,31 @@ public class BombFlyerMimicTests
 		Assert.Equal(HighscoreAchievementManager.AchievementType.flyingLeap, HighscoreAchievementManager.Instance.achievementType);
 	}
 
-	// 13 March: the player at 2/6; mimics bomb+meele at 2/2, shield+teleport at 3/8, teleport+meele
-	// at 9/8; a hook at 4/4.
+	// 16 March: the player at 7/7; mimics bomb+meele at 6/3, ranged+shield at 2/1 and 9/4,
+	// hook+push at 1/9.
 	[Fact]
 	public void MimicThrowsABombWithItsBombAbility()
 	{
-		Daily(13);
-		Unit mimic = GC.grid[2, 2].unit;
+		Daily(16);
+		Unit mimic = GC.grid[6, 3].unit;
 		Assert.Equal(Unit.AbilityType.bomb, mimic.GetComponent<AI>().nextAbilityType);
-		Leap(0, 5);
-		Assert.Equal(Unit.UnitType.bomb, GC.grid[1, 5].unit.unitType);
-		Assert.Same(mimic.bombThrown, GC.grid[1, 5].unit);
+		Leap(6, 5);
+		Assert.Equal(Unit.UnitType.bomb, GC.grid[6, 4].unit.unitType);
+		Assert.Same(mimic.bombThrown, GC.grid[6, 4].unit);
 	}
 
 	[Fact]
 	public void MimicSwitchesAbilityAfterEveryThirdEnemyTurnUnlessItHasAShield()
 	{
-		Daily(13);
-		AI mimic = GC.grid[2, 2].unit.GetComponent<AI>();
-		AI shielded = GC.grid[3, 8].unit.GetComponent<AI>();
-		Leap(0, 5);
+		Daily(16);
+		AI mimic = GC.grid[6, 3].unit.GetComponent<AI>();
+		AI shielded = GC.grid[2, 1].unit.GetComponent<AI>();
+		Leap(6, 5);
 		Assert.Equal(Unit.AbilityType.bomb, mimic.nextAbilityType);
-		Leap(2, 6);
+		Leap(7, 7);
 		Assert.Equal(Unit.AbilityType.bomb, mimic.nextAbilityType);
-		Leap(0, 5);
+		Leap(6, 5);
 		Assert.Equal(Unit.AbilityType.meele, mimic.nextAbilityType);
-		Assert.Equal(Unit.AbilityType.teleport, shielded.nextAbilityType);
+		Assert.Equal(Unit.AbilityType.ranged, shielded.nextAbilityType);
 	}
 }

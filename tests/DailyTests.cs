@@ -29,6 +29,15 @@ public class DailyTests
 	}
 
 	[Fact]
+	public void TheEleventhOfJanuaryAndTheFirstOfNovemberGetDifferentLevels()
+	{
+		BombFlyerMimicTests.Daily(new DateTime(2024, 1, 11));
+		string first = GameSceneBuilder.DescribeBoard();
+		BombFlyerMimicTests.Daily(new DateTime(2024, 11, 1));
+		Assert.NotEqual(first, GameSceneBuilder.DescribeBoard());
+	}
+
+	[Fact]
 	public void ANewPlayersCleanedNameAndResultAreInTheDaysTableAndTheNextVisitCountsDownToMidnight()
 	{
 		// A won last depth stands ready as a saved game, so that the run ends in one move.
@@ -44,6 +53,9 @@ public class DailyTests
 			"..........",
 			".........E" }, depth: 10))));
 		Assert.Contains(LanguageManager.GetText("daily.username.desc"), Host.Command("press dailyButton"));
+		Host.Command("type !? _");
+		Assert.DoesNotContain("[GameScene]", Host.Command("press okButton"));
+		Assert.Equal("", ObscuredPrefs.GetString("ID"));
 		Host.Command("type Jo hn_9!");
 		Assert.Contains("[GameScene]", Host.Command("press okButton"));
 		Assert.Equal("John9", ObscuredPrefs.GetString("username"));

@@ -23,6 +23,16 @@ public class EnemyTests
 		Assert.Equal(2, GC.playerHealth);
 	}
 
+	// Round the wall at 3/3 the way down is two steps shorter than the way up.
+	[Fact]
+	public void AMeleeEnemyWalksTheShortestWayToThePlayer()
+	{
+		Board.Play("...#......", "..........", "..........", "...#M.....", "..........", "..........", "..P.......", "...#......", "#.........", "M#.......E");
+		Host.Command("press shieldButton");
+		Host.Command("drag down 1");
+		Assert.Equal(Unit.UnitType.enemyMelee, GC.grid[4, 4].unit.unitType);
+	}
+
 	[Fact]
 	public void AnArcherShowsItsLineAndShootsThePlayerInIt()
 	{

@@ -158,6 +158,30 @@ public class GameTests
 		Assert.DoesNotContain(GC.units, u => u.unitType == Unit.UnitType.shield);
 	}
 
+	// A ram charging at the player pushes the lying shield into the player, who picks it up.
+	[Fact]
+	public void AShieldPushedIntoThePlayerIsPickedUpAndLeavesTheUnits()
+	{
+		GameState state = Board.State(new[] {
+			"....R.....",
+			"..........",
+			"....s.....",
+			"..........",
+			"...P......",
+			"..........",
+			"..........",
+			"..........",
+			"#.........",
+			"M#.......E" });
+		state.playerData.hasShield = false;
+		Board.Play(state);
+		Host.Command("press dashButton");
+		Board.Drag("right", 1);
+		for (int i = 0; i < 900 && !GC.player.hasShield; i++) EngineHost.Frame();
+		Assert.True(GC.player.hasShield);
+		Assert.DoesNotContain(GC.units, u => u.unitType == Unit.UnitType.shield);
+	}
+
 	[Fact]
 	public void EverySecondLeapStunsTheEightNeighbours()
 	{

@@ -66,8 +66,9 @@ public class LevelTests
 		Assert.Contains("depthText: 4/10", shown);
 		Assert.Equal(4, GC.depth);
 		Assert.Equal(1, GC.grid.Cast<Tile>().Count(t => t.isSpikeWall));
-		// With the low draws the first free tiles in line with the player come first.
+		// With the low draws the first free tiles in line with the player, and next to it, come first.
 		Assert.All(GC.units.Where(u => u.isEnemy), e => Assert.False(InLine(GC.player, e)));
+		Assert.All(GC.units.Where(u => u.isEnemy), e => Assert.True(System.Math.Max(System.Math.Abs(e.x - GC.player.x), System.Math.Abs(e.y - GC.player.y)) > 1));
 		Assert.Equal(0f, GC.loadText.color.a);
 		Assert.True(GC.isPlayerTurn && GC.canTap);
 	}

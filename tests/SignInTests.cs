@@ -85,7 +85,10 @@ public class SignInTests
 		Assert.Contains("scoreText: 12", shown);
 		Assert.Contains("depthText: 10", shown);
 		Assert.Contains("buttons: closeButton androidAchievementButton", shown);
+		TrophyController trophy = GameObject.Find("TrophyController").GetComponent<TrophyController>();
+		Assert.Equal(GPCollectionType.FRIENDS, trophy.highscoreReachAndroid);
 		Assert.Contains("errorText: " + LanguageManager.GetText("trophy.error.leaderboardEmpty"), Host.Command("press expertWorldButton"));
+		Assert.Equal(GPCollectionType.GLOBAL, trophy.highscoreReachAndroid);
 		Assert.Contains("[MainScene]", Host.Command("press closeButton"));
 	}
 
@@ -144,6 +147,7 @@ public class SignInTests
 	{
 		Session.Open(f => {
 			ObscuredPrefs.SetBool("authBefore", true);
+			ObscuredPrefs.SetBool("highscoreSynchedForlastGamenormal", false);
 			ObscuredPrefs.SetInt("lastGameHighscorenormal", 14007);
 			ObscuredPrefs.Save();
 			GooglePlayConnection.Instance.Connect();
@@ -153,6 +157,19 @@ public class SignInTests
 		string shown = Host.Command("press trophyButton");
 		Assert.Contains("scoreText: 7", shown);
 		Assert.Contains("depthText: 4", shown);
+		// Expert, never played, kept no score to send.
+		Assert.Contains("errorText: " + LanguageManager.GetText("trophy.error.leaderboardEmpty"), Host.Command("press expertWorldButton"));
+	}
+
+	// A later scene's copy of the manager goes, and the first stays in charge.
+	[Fact]
+	public void ASecondManagerLeavesTheFirstInCharge()
+	{
+		Session.Open();
+		HighscoreAchievementManager first = HighscoreAchievementManager.Instance;
+		new GameObject("HighscoreAchievementManager").AddComponent<HighscoreAchievementManager>();
+		Host.Command("wait 1");
+		Assert.Same(first, HighscoreAchievementManager.Instance);
 	}
 
 	[Fact]

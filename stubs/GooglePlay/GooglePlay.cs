@@ -29,7 +29,10 @@ public class GooglePlayResult
 	public string Message = "";
 }
 
-public class GP_LeaderboardResult : GooglePlayResult { }
+public class GP_LeaderboardResult : GooglePlayResult
+{
+	public GPLeaderBoard Leaderboard;
+}
 
 public class GooglePlayConnection
 {
@@ -62,6 +65,7 @@ public class GPScore
 // Every span and collection holds the one player's score.
 public class GPLeaderBoard
 {
+	public string Id = "";
 	internal readonly List<GPScore> scores = new List<GPScore>();
 
 	public GPScore GetScore(int rank, GPBoardTimeSpan timeSpan, GPCollectionType collection) => rank >= 1 && rank <= scores.Count ? scores[rank - 1] : null;
@@ -109,7 +113,7 @@ public class GooglePlayManager
 	public void SubmitScoreById(string leaderboardId, long score)
 	{
 		if (GooglePlayConnection.Connected) {
-			if (!boards.ContainsKey(leaderboardId)) boards[leaderboardId] = new GPLeaderBoard();
+			if (!boards.ContainsKey(leaderboardId)) boards[leaderboardId] = new GPLeaderBoard { Id = leaderboardId };
 			List<GPScore> scores = boards[leaderboardId].scores;
 			string player = (string)game["player"];
 			GPScore mine = scores.Find(s => s.Player.name == player);
@@ -117,7 +121,7 @@ public class GooglePlayManager
 			mine.LongScore = Math.Max(mine.LongScore, score);
 			scores.Sort((a, b) => b.LongScore.CompareTo(a.LongScore));
 		}
-		ActionScoreSubmited?.Invoke(new GP_LeaderboardResult { IsSucceeded = GooglePlayConnection.Connected });
+		ActionScoreSubmited?.Invoke(new GP_LeaderboardResult { IsSucceeded = GooglePlayConnection.Connected, Leaderboard = GetLeaderBoard(leaderboardId) ?? new GPLeaderBoard { Id = leaderboardId } });
 	}
 
 	public void ShowAchievementsUI()
