@@ -74,7 +74,7 @@ public class DailyResultMenuController : MonoBehaviour
 				// already sorted.
 				for (int i = 0; i < dailyHighscoreTable.scores.Count; i++)
 				{
-					ResultItemController highscoreItem = ((GameObject)Instantiate(resultItemPrefab)).GetComponent<ResultItemController>();
+					ResultItemController highscoreItem = Instantiate(resultItemPrefab).GetComponent<ResultItemController>();
 					highscoreItem.transform.parent = content;
 					highscoreItem.transform.localPosition = new Vector3(x, y, 12);
 					// Rows take the description text's sorting order so they draw on the same
@@ -131,7 +131,7 @@ public class DailyResultMenuController : MonoBehaviour
 			// Waits for the 0.3 s slide-in before adding particles and loading scores.
 			yield return new WaitForSeconds(0.3f);
 
-			SortingLayerExposed mP = ((GameObject)Instantiate(MenuParticlePrefab)).GetComponent<SortingLayerExposed>();
+			SortingLayerExposed mP = Instantiate(MenuParticlePrefab).GetComponent<SortingLayerExposed>();
 			mP.transform.parent = transform;
 			mP.transform.localPosition = Vector3.zero;
 			mP.UpdateOrder(101);

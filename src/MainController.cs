@@ -118,7 +118,7 @@ public class MainController : MonoBehaviour
 	{
 		UIUtility.ToggleButtons(false);
 
-		SettingsMenuController settingsMenu = (Instantiate(SettingsMenuPrefab) as GameObject).GetComponent<SettingsMenuController>();
+		SettingsMenuController settingsMenu = Instantiate(SettingsMenuPrefab).GetComponent<SettingsMenuController>();
 		settingsMenu.transform.parent = dailyController.mainAnchor;
 		settingsMenu.transform.localPosition = new Vector3(0, 1500, 0);
 
@@ -163,7 +163,7 @@ public class MainController : MonoBehaviour
 		}
 		else
 		{
-			UnlockMenuController unlockMenu = (Instantiate(UnlockMenuPrefab) as GameObject).GetComponent<UnlockMenuController>();
+			UnlockMenuController unlockMenu = Instantiate(UnlockMenuPrefab).GetComponent<UnlockMenuController>();
 			unlockMenu.transform.parent = dailyController.mainAnchor;
 			unlockMenu.transform.localPosition = new Vector3(0, 1500, 0);
 			unlockMenu.Display(UnlockMenuController.UnlockType.expert);
@@ -180,7 +180,7 @@ public class MainController : MonoBehaviour
 		}
 		else
 		{
-			UnlockMenuController unlockMenu = (Instantiate(UnlockMenuPrefab) as GameObject).GetComponent<UnlockMenuController>();
+			UnlockMenuController unlockMenu = Instantiate(UnlockMenuPrefab).GetComponent<UnlockMenuController>();
 			unlockMenu.transform.parent = dailyController.mainAnchor;
 			unlockMenu.transform.localPosition = new Vector3(0, 1500, 0);
 			unlockMenu.Display(UnlockMenuController.UnlockType.daily);
@@ -214,7 +214,7 @@ public class MainController : MonoBehaviour
 	{
 		UIUtility.ToggleButtons(false);
 
-		LoginMenuController loginMenu = (Instantiate(LoginMenuPrefab) as GameObject).GetComponent<LoginMenuController>();
+		LoginMenuController loginMenu = Instantiate(LoginMenuPrefab).GetComponent<LoginMenuController>();
 		loginMenu.transform.parent = dailyController.mainAnchor;
 		loginMenu.transform.localPosition = new Vector3(0, 1500, 0);
 

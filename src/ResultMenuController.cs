@@ -451,7 +451,7 @@ public class ResultMenuController : MonoBehaviour
                 if (CodeStage.AntiCheat.ObscuredTypes.ObscuredPrefs.GetBool("authBefore") == true) {
                     readyToLogin = true;
                 } else {
-                    LoginRequestMenuController loginRequestMenuController = (Instantiate(LoginRequestMenuPrefab) as GameObject).GetComponent<LoginRequestMenuController>();
+                    LoginRequestMenuController loginRequestMenuController = Instantiate(LoginRequestMenuPrefab).GetComponent<LoginRequestMenuController>();
                     loginRequestMenuController.transform.parent = GameController.Instance.gameAnchor;
                     loginRequestMenuController.transform.localPosition = new Vector3(0, 1500, 0);
                     loginRequestMenuController.Display(int.Parse(GetCombinedScore(win,depth,maxKillChain)));
@@ -475,7 +475,7 @@ public class ResultMenuController : MonoBehaviour
             //display from list
             for (int i = 0; i < highscores.scores.Count; i++)
             {
-                ResultItemController highscoreItem = (Instantiate(resultItemPrefab) as GameObject).GetComponent<ResultItemController>();
+                ResultItemController highscoreItem = Instantiate(resultItemPrefab).GetComponent<ResultItemController>();
                 highscoreItem.transform.parent = content;
                 highscoreItem.transform.localPosition = new Vector3(xPos, yPos, 101);
 
@@ -581,7 +581,7 @@ public class ResultMenuController : MonoBehaviour
 
                 for (int i = 0; i < dailyHighscoreTable.scores.Count; i++)
                 {
-                    ResultItemController highscoreItem = (Instantiate(resultItemPrefab) as GameObject).GetComponent<ResultItemController>();
+                    ResultItemController highscoreItem = Instantiate(resultItemPrefab).GetComponent<ResultItemController>();
                     highscoreItem.transform.parent = content;
                     highscoreItem.transform.localPosition = new Vector3(xPos, yPos, 101);
 
@@ -618,7 +618,7 @@ public class ResultMenuController : MonoBehaviour
             transform.DOLocalMove(new Vector3(0.0f, -(UIUtility.GetScreenHeight()/2), -3.0f), 0.3f).SetEase(Ease.InQuad);
             yield return new WaitForSeconds(0.3f);
             GameController.Instance.Shake(12.0f, 0.2f);
-            SortingLayerExposed menuParitce = (PathologicalGames.PoolManager.Pools["Pool"].Spawn("MenuParticles") as Transform).GetComponent<SortingLayerExposed>();
+            SortingLayerExposed menuParitce = PathologicalGames.PoolManager.Pools["Pool"].Spawn("MenuParticles").GetComponent<SortingLayerExposed>();
             menuParitce.transform.parent = transform;
             menuParitce.transform.localPosition = Vector3.zero;
             menuParitce.UpdateOrder(bg.SortingOrder + 10);

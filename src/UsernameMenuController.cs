@@ -60,8 +60,8 @@ public class UsernameMenuController : MonoBehaviour
 		{
 			// Whitespace is removed, then anything but ASCII letters and digits. Example: "Jo
 			// hn_9!" becomes "John9".
-			string Str1p1 = Regex.Replace(usernameInput, @"\s+", string.Empty);
-			string regexStr = Regex.Replace(Str1p1, @"[^0-9a-zA-Z]+", string.Empty);
+			string withoutWhitespace = Regex.Replace(usernameInput, @"\s+", string.Empty);
+			string regexStr = Regex.Replace(withoutWhitespace, @"[^0-9a-zA-Z]+", string.Empty);
 			// A name that cleans to nothing is not taken; the menu stays open.
 			if (string.IsNullOrEmpty(regexStr))
 				return;
@@ -83,7 +83,7 @@ public class UsernameMenuController : MonoBehaviour
 
 			yield return new WaitForSeconds(0.3f);
 
-			SortingLayerExposed mP = ((GameObject)Instantiate(MenuParticlePrefab)).GetComponent<SortingLayerExposed>();
+			SortingLayerExposed mP = Instantiate(MenuParticlePrefab).GetComponent<SortingLayerExposed>();
 			mP.transform.parent = transform;
 			mP.transform.localPosition = Vector3.zero;
 			mP.UpdateOrder(101);
