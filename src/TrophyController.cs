@@ -167,7 +167,7 @@ public class TrophyController : MonoBehaviour {
 			result.scoreText.SetText("99");
 			result.depthText.SetText("99");
 			result.playerText.SetText("USER");
-			itemYPos -= 160;
+			itemYPos += itemYSpacing;
 			
 			highscoreItems.Add(result);
 			
@@ -318,10 +318,10 @@ public class TrophyController : MonoBehaviour {
 					
 					string displayPlayerName = score.Player.name;
 					// Only letters, digits and whitespace are kept in the player name.
-					string result1 = Regex.Replace(displayPlayerName, @"[^0-9a-zA-Z\s]+", string.Empty);
-					result.playerText.SetText(result1);
+					string filteredPlayerName = Regex.Replace(displayPlayerName, @"[^0-9a-zA-Z\s]+", string.Empty);
+					result.playerText.SetText(filteredPlayerName);
 					
-					itemYPos -= 160;
+					itemYPos += itemYSpacing;
 					
 					highscoreItems.Add(result);
 					
