@@ -14,14 +14,14 @@ public class GCHighscoreManager : MonoBehaviour {
 		
 	}
 
-	private void GameCenterManager_OnAuthFinished (ISN_Result obj) {
+	private void GameCenterManager_OnAuthFinished (ISN_Result result) {
 		
 		// One-shot handler; Init must be called again to get another result.
 		GameCenterManager.OnAuthFinished -= GameCenterManager_OnAuthFinished;
 
 		if (LoadManager.GetCurrentScene() == "TrophyScene") {
 			
-			if (obj.IsSucceeded) {
+			if (result.IsSucceeded) {
 				trophyController.RequestHighscore(GK_CollectionType.FRIENDS, TrophyController.LeaderBoardType.scoreNormal);
 			}
 			else {

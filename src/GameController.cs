@@ -161,10 +161,10 @@ public class GameController : MonoBehaviour {
 				}
 			}
 		}
-		Renderer[] bloodChildren = drown.GetComponentsInChildren<Renderer>();
-		for(int i = 0; i < bloodChildren.Length; i++)
+		Renderer[] drownRenderers = drown.GetComponentsInChildren<Renderer>();
+		for(int i = 0; i < drownRenderers.Length; i++)
 		{
-			Renderer child = bloodChildren[i];
+			Renderer child = drownRenderers[i];
 			child.sortingOrder = unitToKill.sprite.SortingOrder + 1;
 		}
 		drown.gotoAndStop (1);

@@ -327,63 +327,63 @@ public class GameStateCreator : MonoBehaviour
                             break;
 
                         case Unit.UnitType.player:
-                            Unit _unit1 = PoolManager.Pools["Pool"].Spawn("Unit").GetComponent<Unit>();
-                            Player _player = _unit1.gameObject.AddComponent<Player>();
-                            _unit1.moveUnit = _unit1.gameObject.AddComponent<MoveUnit>();
-                            _unit1.moveUnit.unit = _unit1;
-                            _unit1.stunUnit = _unit1.gameObject.AddComponent<StunUnit>();
-                            _unit1.pushUnit = _unit1.gameObject.AddComponent<PushUnit>();
-                            _unit1.hookUnit = _unit1.gameObject.AddComponent<HookUnit>();
-                            _unit1.hookUnit.unit = _unit1;
-                            _unit1.unitType = Unit.UnitType.player;
+                            Unit _playerUnit = PoolManager.Pools["Pool"].Spawn("Unit").GetComponent<Unit>();
+                            Player _player = _playerUnit.gameObject.AddComponent<Player>();
+                            _playerUnit.moveUnit = _playerUnit.gameObject.AddComponent<MoveUnit>();
+                            _playerUnit.moveUnit.unit = _playerUnit;
+                            _playerUnit.stunUnit = _playerUnit.gameObject.AddComponent<StunUnit>();
+                            _playerUnit.pushUnit = _playerUnit.gameObject.AddComponent<PushUnit>();
+                            _playerUnit.hookUnit = _playerUnit.gameObject.AddComponent<HookUnit>();
+                            _playerUnit.hookUnit.unit = _playerUnit;
+                            _playerUnit.unitType = Unit.UnitType.player;
 
-                            _player.unit = _unit1;
+                            _player.unit = _playerUnit;
                             _player.unit.animationController = _player.gameObject.AddComponent<AnimationController>();
 
-                            _unit1.sprite.SetSprite("player");
-                            _unit1.sprite.scale = new Vector3(1, 1, 1);
-                            _unit1.sprite.color = new Color32(255, 255, 255, 255);
-                            _unit1.SWF = PoolManager.Pools["Pool"].Spawn("player").GetComponent<GAF.Core.GAFMovieClip>();
-                            _unit1.SWF.transform.parent = _unit1.transform;
-                            _unit1.SWF.transform.localPosition = Vector3.zero;
-                            _unit1.SWF.transform.localScale = Vector3.one;
+                            _playerUnit.sprite.SetSprite("player");
+                            _playerUnit.sprite.scale = new Vector3(1, 1, 1);
+                            _playerUnit.sprite.color = new Color32(255, 255, 255, 255);
+                            _playerUnit.SWF = PoolManager.Pools["Pool"].Spawn("player").GetComponent<GAF.Core.GAFMovieClip>();
+                            _playerUnit.SWF.transform.parent = _playerUnit.transform;
+                            _playerUnit.SWF.transform.localPosition = Vector3.zero;
+                            _playerUnit.SWF.transform.localScale = Vector3.one;
 
                             _player.transform.parent = GC.unitAnchor;
                             _player.transform.localPosition = new Vector3(GC.gridXPos[x], GC.gridYPos[y] + GC.unitTileOffset);
 
-                            GC.grid[x, y].unit = _unit1;
-                            _unit1.ID = gameState.tiles[index].unitID;
-                            _unit1.x = x;
-                            _unit1.y = y;
-                            _unit1.name = "Player / " + _unit1.ID;
-                            GC.player = _unit1;
+                            GC.grid[x, y].unit = _playerUnit;
+                            _playerUnit.ID = gameState.tiles[index].unitID;
+                            _playerUnit.x = x;
+                            _playerUnit.y = y;
+                            _playerUnit.name = "Player / " + _playerUnit.ID;
+                            GC.player = _playerUnit;
                             // Shield ownership comes from playerData, not from the tile. Without a
                             // shield, the dash button is enabled and the button UI refreshed.
-                            _unit1.hasShield = gameState.playerData.hasShield;
-                            if (!_unit1.hasShield)
+                            _playerUnit.hasShield = gameState.playerData.hasShield;
+                            if (!_playerUnit.hasShield)
                             {
                                 GC.uiController.ToggleDashButton(true);
                                 GC.uiController.UpdateButtonUI();
                                 GC.uiController.ToggleActiveButton();
                             }
-                            StartCoroutine(_unit1.animationController.CoChangePlayerAnimation(AnimationController.PlayerAnimation.idle, 99));
+                            StartCoroutine(_playerUnit.animationController.CoChangePlayerAnimation(AnimationController.PlayerAnimation.idle, 99));
 
                             // The player's GAF renderers get the same tile + 2 sorting order as
                             // unit sprites.
-                            Renderer[] swfRenderersPlayer = _unit1.SWF.GetComponentsInChildren<Renderer>();
+                            Renderer[] swfRenderersPlayer = _playerUnit.SWF.GetComponentsInChildren<Renderer>();
                             foreach (Renderer renderer in swfRenderersPlayer)
                             {
-                                renderer.sortingOrder = GC.grid[_unit1.x, _unit1.y].sprite.SortingOrder + 2;
+                                renderer.sortingOrder = GC.grid[_playerUnit.x, _playerUnit.y].sprite.SortingOrder + 2;
                             }
 
-                            GAF.Core.GAFMovieClip[] clipRenderersPlayer = _unit1.SWF.GetComponentsInChildren<GAF.Core.GAFMovieClip>();
+                            GAF.Core.GAFMovieClip[] clipRenderersPlayer = _playerUnit.SWF.GetComponentsInChildren<GAF.Core.GAFMovieClip>();
                             foreach (GAF.Core.GAFMovieClip clip in clipRenderersPlayer)
                             {
                                 // Every clip is reset to opaque white with zero offset.
                                 clip.setColorAndOffset(new Color(1, 1, 1, 1), Vector4.zero);
                             }
 
-                            GC.units.Add(_unit1);
+                            GC.units.Add(_playerUnit);
                             break;
 
                         // Every unit type other than shield, bomb and player is built as an enemy.

@@ -28,16 +28,16 @@ public class HelpController : MonoBehaviour {
 			visibleArea = 2048;
 		}
 		scrollUI.VisibleAreaLength = visibleArea;
-		BoxCollider so = scrollUI.GetComponent<BoxCollider> ();
+		BoxCollider boxCollider = scrollUI.GetComponent<BoxCollider> ();
 		// The collider must match the visible length. The center is offset by half the size so the
 		// box spans right and down from the origin; a height of 2048 gives center y -1024.
-		so.size 	= new Vector3 (so.size.x, visibleArea, 0);
-		so.center 	= new Vector3 (so.size.x / 2, so.size.y / 2 * -1, 0);
+		boxCollider.size 	= new Vector3 (boxCollider.size.x, visibleArea, 0);
+		boxCollider.center 	= new Vector3 (boxCollider.size.x / 2, boxCollider.size.y / 2 * -1, 0);
 		scrollUI.CalculateContentLength(40);
 		foreach (GAFMovieClip unit in units) {
-			Renderer[] so2 = unit.GetComponentsInChildren<Renderer>();
-			foreach (Renderer so3 in so2) {
-				so3.sortingOrder = 10;
+			Renderer[] renderers = unit.GetComponentsInChildren<Renderer>();
+			foreach (Renderer childRenderer in renderers) {
+				childRenderer.sortingOrder = 10;
 			}
 		}
 		List<string> stringList = new List<string>();

@@ -19,20 +19,20 @@ public class MySolver<TPathNode, TUserContext> : SpatialAStar<TPathNode, TUserCo
 
 		int method = 2;
 
-        int num1 = Math.Abs(inStart.X - inEnd.X);
-        int num2 = Math.Abs(inStart.Y - inEnd.Y);
+        int dx = Math.Abs(inStart.X - inEnd.X);
+        int dy = Math.Abs(inStart.Y - inEnd.Y);
 
 		if (method == 0) {
-			return Math.Sqrt(num1 * num1 + num2 * num2); 
+			return Math.Sqrt(dx * dx + dy * dy); 
 		} 
 		else if (method == 1) {
-			return num1 * num1 + num2 * num2;
+			return dx * dx + dy * dy;
 		}
 		else if (method == 2) {
-			return Math.Min(num1, num2); 
+			return Math.Min(dx, dy); 
 		}
 		else if (method == 3) {
-			return num1 * num2 + (num1 + num2);
+			return dx * dy + (dx + dy);
 		}
 		else if (method == 4) {
 			return Math.Abs(inStart.X - inEnd.X) + Math.Abs(inStart.Y - inEnd.Y);

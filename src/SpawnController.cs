@@ -223,7 +223,7 @@ public class SpawnController : MonoBehaviour
 		);
 
 		//Index of the next enemy type, cycled per spawned enemy
-		int tutorialEnemyIndex = 0;
+		int enemyTypeIndex = 0;
 
 		//If tutorial, use fixed enemy types and spawn tiles
 		if(ObscuredPrefs.GetString("gameMode") == "tutorial")
@@ -259,10 +259,10 @@ public class SpawnController : MonoBehaviour
 				Unit unit = PoolManager.Pools["Pool"].Spawn("Unit").GetComponent<Unit>();
 				// Non-daily, non-tutorial runs cycle through the types in list order: with 7
 				// types, the 8th enemy is melee again.
-				unit.unitType = enemyTypesToSpawn[tutorialEnemyIndex];
-				tutorialEnemyIndex++;
-				if(tutorialEnemyIndex > enemyTypesToSpawn.Count - 1)
-					tutorialEnemyIndex = 0;
+				unit.unitType = enemyTypesToSpawn[enemyTypeIndex];
+				enemyTypeIndex++;
+				if(enemyTypeIndex > enemyTypesToSpawn.Count - 1)
+					enemyTypeIndex = 0;
 
 				if(ObscuredPrefs.GetString("gameMode") == "daily")
 				{
@@ -468,9 +468,9 @@ public class SpawnController : MonoBehaviour
 						{
 							// 0 to 100 inclusive is 101 values, so values under 25 give flight
 							// slightly under one time in four.
-							int num = GC.seededRand.Next(0, 101); // 0 - 100
+							int flyingRoll = GC.seededRand.Next(0, 101); // 0 - 100
 
-							if(num < 25) //25% chance to have flying
+							if(flyingRoll < 25) //25% chance to have flying
 							{
 								unit.canFly = true;
 								unit.isFlying = true;

@@ -261,8 +261,8 @@ public class UIController : MonoBehaviour {
             // Going through Color32 converts the 0–255 values into the 0–1 range Color expects;
             // the text's current alpha is kept so a faded throw label stays faded.
             Color32 newColor = new Color32(231, 207, 175, 255);
-            Color newInvertedColor = newColor;
-            item.color = new Color(newInvertedColor.r, newInvertedColor.g, newInvertedColor.b, item.color.a);
+            Color convertedColor = newColor;
+            item.color = new Color(convertedColor.r, convertedColor.g, convertedColor.b, item.color.a);
         }
 
 
@@ -313,8 +313,8 @@ public class UIController : MonoBehaviour {
                 // the button top.
                 shieldButtonText.transform.localPosition = new Vector3(0, 6, 0);
 
-                Color32 textColor = new Color32(255, 208, 65, 255);
-                shieldButtonText.color = textColor;
+                Color32 shieldTextColor = new Color32(255, 208, 65, 255);
+                shieldButtonText.color = shieldTextColor;
 
                 StartCoroutine(DisplayButtonParticles(shieldButtonSprite));
 
@@ -328,8 +328,8 @@ public class UIController : MonoBehaviour {
                 hookButtonSprite.dimensions = new Vector2(295, 188);
                 hookButtonText.transform.localPosition = new Vector3(0, 6, 0);
 
-                Color32 textColor1 = new Color32(255, 208, 65, 255);
-                hookButtonText.color = textColor1;
+                Color32 hookTextColor = new Color32(255, 208, 65, 255);
+                hookButtonText.color = hookTextColor;
 
                 StartCoroutine(DisplayButtonParticles(hookButtonSprite));
 
@@ -343,8 +343,8 @@ public class UIController : MonoBehaviour {
                 throwButtonSprite.dimensions = new Vector2(295, 188);
                 throwButtonText.transform.localPosition = new Vector3(0, 6, 0);
                 
-                Color32 textColor2 = new Color32(255, 208, 65, 255);
-                throwButtonText.color = textColor2;
+                Color32 throwTextColor = new Color32(255, 208, 65, 255);
+                throwButtonText.color = throwTextColor;
 
                 StartCoroutine(DisplayButtonParticles(throwButtonSprite));
 
@@ -358,8 +358,8 @@ public class UIController : MonoBehaviour {
                 leapButtonSprite.dimensions = new Vector2(295, 188);
                 leapButtonText.transform.localPosition = new Vector3(0, 6, 0);
 
-                Color32 textColor3 = new Color32(255, 208, 65, 255);
-                leapButtonText.color = textColor3;
+                Color32 leapTextColor = new Color32(255, 208, 65, 255);
+                leapButtonText.color = leapTextColor;
 
                 StartCoroutine(DisplayButtonParticles(leapButtonSprite));
 
@@ -373,8 +373,8 @@ public class UIController : MonoBehaviour {
                 dashButtonSprite.dimensions = new Vector2(295, 188);
                 dashButtonText.transform.localPosition = new Vector3(0, 6, 0);
 
-                Color32 textColor4 = new Color32(255, 208, 65, 255);
-                dashButtonText.color = textColor4;
+                Color32 dashTextColor = new Color32(255, 208, 65, 255);
+                dashButtonText.color = dashTextColor;
 
                 StartCoroutine(DisplayButtonParticles(dashButtonSprite));
 

@@ -7,8 +7,8 @@ public class UIUtility : MonoBehaviour {
 	public static bool canShake = true;
 	public static void ToggleButtons(bool active){
 		GameObject[] buttons = GameObject.FindGameObjectsWithTag("button");
-		foreach(GameObject obj in buttons){
-			obj.GetComponent<BoxCollider>().enabled = active;
+		foreach(GameObject button in buttons){
+			button.GetComponent<BoxCollider>().enabled = active;
 		}
 	}
 
