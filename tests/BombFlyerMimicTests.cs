@@ -2,7 +2,7 @@ using System;
 using CodeStage.AntiCheat.ObscuredTypes;
 using Xunit;
 
-// Bomb throwers, flyers and mimics on the enemy turn (issue 5): jobs 13 and 20 and their rules.
+// Bomb throwers, flyers and mimics on the enemy turn, and their rules.
 public class BombFlyerMimicTests
 {
 	static GameController GC { get { return Board.GC; } }

@@ -6,7 +6,7 @@ using GoogleMobileAds.iOS;
 using UnityEngine;
 using Xunit;
 
-// The scripts that serve no scene: the cube spawner and kill zone (job 23), the iOS ad request builder (job 24).
+// The scripts that serve no scene: the cube spawner and kill zone, the iOS ad request builder.
 public class CubeAdTests
 {
 	[Fact]

@@ -4,8 +4,8 @@ using CodeStage.AntiCheat.ObscuredTypes;
 using Newtonsoft.Json;
 using Xunit;
 
-// The daily challenge (job 4), its result upload and table and the share text (job 16), against
-// the web server stand-in (job 27). Each begins behind the unlock check, with the unlock bought.
+// The daily challenge, its result upload and table and the share text, against
+// the web server stand-in. Each begins behind the unlock check, with the unlock bought.
 public class DailyTests
 {
 	static string Open(Action prefs = null, bool online = true)

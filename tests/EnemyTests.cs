@@ -1,7 +1,7 @@
 using UnityEngine;
 using Xunit;
 
-// The enemy turn (job 13) for melee, archer, ram, hook enemy and blocker, the move preview, and
+// The enemy turn for melee, archer, ram, hook enemy and blocker, the move preview, and
 // the heart rules. The player's one-tile bash steps into the enemy's reach; a melee enemy walled
 // into the bottom left corner keeps the level from being cleared.
 public class EnemyTests

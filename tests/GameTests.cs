@@ -2,7 +2,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// The player's actions (jobs 2 and 12) and the push, rune and leap rules they rest on. A second
+// The player's actions and the push, rune and leap rules they rest on. A second
 // enemy stays on each board, mostly walled into a corner, so that the level is not cleared.
 public class GameTests
 {

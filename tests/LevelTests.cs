@@ -3,7 +3,7 @@ using CodeStage.AntiCheat.ObscuredTypes;
 using UnityEngine;
 using Xunit;
 
-// A new level (job 11), and a cleared level leading on (job 14; back on the result menu, job 10).
+// A new level, and a cleared level leading on (back on the result menu).
 public class LevelTests
 {
 	static GameController GC { get { return Board.GC; } }

@@ -1,7 +1,7 @@
 using CodeStage.AntiCheat.ObscuredTypes;
 using Xunit;
 
-// The pause menu (job 17) and the back key in a game (job 10).
+// The pause menu and the back key in a game.
 public class PauseTests
 {
 	static GameController GC { get { return Board.GC; } }

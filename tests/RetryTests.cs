@@ -5,8 +5,8 @@ using Newtonsoft.Json;
 using UnityEngine;
 using Xunit;
 
-// Death and the retry menu (job 15), the retry from the level's first turn (job 18) through the
-// no-ad rewarded video (job 21), and the result menu's local table and rate pop-up (job 16). On
+// Death and the retry menu, the retry from the level's first turn through the
+// no-ad rewarded video, and the result menu's local table and rate pop-up. On
 // the board the archer shoots on the first enemy turn; the player's next step right is into the
 // ram's column, and the ram knocks the player into the lava.
 public class RetryTests

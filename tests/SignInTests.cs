@@ -4,8 +4,8 @@ using Newtonsoft.Json;
 using UnityEngine;
 using Xunit;
 
-// Google Play and Game Center (issue 11): the login menu, the trophy screen, the result menu's login
-// request, achievements and score submission (jobs 7, 8, 16, 20, 25, 26).
+// Google Play and Game Center: the login menu, the trophy screen, the result menu's login
+// request, achievements and score submission.
 public class SignInTests
 {
 	static GameController GC { get { return Board.GC; } }

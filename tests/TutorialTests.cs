@@ -2,7 +2,7 @@ using System;
 using CodeStage.AntiCheat.ObscuredTypes;
 using Xunit;
 
-// The tutorial (job 19): its bubbles, arrows and enemies, played as they ask, and its end in
+// The tutorial: its bubbles, arrows and enemies, played as they ask, and its end in
 // normal mode.
 public class TutorialTests
 {

@@ -2,8 +2,8 @@ using CodeStage.AntiCheat.ObscuredTypes;
 using UnityEngine;
 using Xunit;
 
-// The title intro and the unlock price (job 1), expert and daily behind the unlock (jobs 3 and 4),
-// the purchase (job 5), the settings menu (job 6), and sound and music at the program's start.
+// The title intro and the unlock price, expert and daily behind the unlock,
+// the purchase, the settings menu, and sound and music at the program's start.
 public class UnlockSettingsTests
 {
 	static Transform MenuButtons { get { return GameObject.Find("IntroController").GetComponent<IntroController>().buttons; } }
